@@ -1,0 +1,684 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+
+namespace Organizer
+{
+    public partial class MainWindow : Window
+    {
+        #region SETTINGS
+
+        /*
+         * handle duplicate files
+         * 1 => move duplicates to folders
+         * 0 => don't move duplicate files
+         */
+
+
+        
+        private void btn_saveSettings_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+
+            try
+            {
+                // The message appears before anything is stored, and the catch below swallows
+                // every exception, so the user sees "Settings saved." even when the insert or
+                // reload fails.
+                MessageBox.Show("Settings saved.");
+
+                // RunWorkerAsync throws while the worker is still running, so this log entry is
+                // dropped if an earlier one has not finished.
+                if (!bgw_putIntoLogEntries.IsBusy)
+                    bgw_putIntoLogEntries.RunWorkerAsync(StatsConst.Organizer_UserEmail + " Settings save clicked  " + DateTime.Now);
+                // Every flag is stored as 1 (on) or 0 (off), matching the encoding in the SETTINGS
+                // note above.
+                int duplicateFileMove = 0;
+                // Nothing in this method changes this value, so it is always saved as 0.
+                int duplicateFileNotMove = 0;
+
+                int dateFileToOrganize = 0;
+
+                int dateFormat = 0;
+
+                int numberFormat = 0;
+
+                // IsChecked is a bool?, and comparing it with true treats an unset (null) button
+                // the same as unchecked, so the setting falls back to 0.
+                if (rdo_duplicate_move.IsChecked == true)
+                {
+                    StatsConst.moveDuplicates = true;
+                    duplicateFileMove = 1;
+
+                }
+                else
+                {
+                    StatsConst.moveDuplicates = false;
+                    duplicateFileMove = 0;
+                }
+
+
+                if (rdo_handleWODate_move.IsChecked == true)
+                {
+                    StatsConst.handleWODateFiles = true;
+                    dateFileToOrganize = 1;
+                }
+                else
+                {
+                    StatsConst.handleWODateFiles = false;
+                    dateFileToOrganize = 0;
+                }
+
+
+                // folderFormat is true only when the default format button is the checked one; any
+                // other state stores 0.
+                if (rdo_defaultFormat.IsChecked == true)
+                {
+                    StatsConst.folderFormat = true;
+                    dateFormat = 1;
+                }
+                else
+                {
+                    StatsConst.folderFormat = false;
+                    dateFormat = 0;
+                }
+
+                // This button is the only one in the "NumberFormat" group, so clicking it never
+                // unchecks it. Once it has been checked, this branch always stores 1.
+                if (rdo_formatInNumbers.IsChecked == true)
+                {
+                    StatsConst.folderNumberFormatM = true;
+                    numberFormat = 1;
+                }
+                else
+                {
+                    StatsConst.folderNumberFormatM = false;
+                    numberFormat = 0;
+                }
+
+                // The StatsConst fields above already hold the new values before this write. If
+                // the write throws, the app keeps running with settings that were never stored.
+                insertSettingsBySave(StatsConst.Organizer_UserEmail, duplicateFileMove, duplicateFileNotMove, dateFileToOrganize, dateFormat, numberFormat);
+                // Reloading straight after the save makes the controls show what was actually
+                // stored for this email.
+                loadSettings(StatsConst.Organizer_UserEmail);
+
+                //CLOSE HELP WINDOW
+                bgw_closeHelp = new BackgroundWorker();
+                bgw_closeHelp.DoWork += new DoWorkEventHandler(bgw_closeHelp_DoWork);
+                bgw_closeHelp.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgw_closeHelp_RunWorkerCompleted);
+                // On the UI thread Dispatcher.Invoke runs synchronously, so the dashboard is
+                // visible before the close worker starts.
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    AllGridCoolapsed();
+                    TopMenuIcon_Non_Active();
+                    AllGridCoolapsed();
+                    grid_TopMenu.Visibility = Visibility.Visible;
+                    grid_DashboardAndPhotos.Visibility = Visibility.Visible;
+                    grid_DashboardItems.Visibility = Visibility.Visible;
+                    separator_Photos.Visibility = Visibility.Hidden;
+                }));
+
+                if (!bgw_closeHelp.IsBusy)
+                    bgw_closeHelp.RunWorkerAsync("close");
+                //close help window end.
+            }
+            catch (Exception ex)
+            { }
+        }
+
+        /// <summary>
+        /// Checking any settings radio button reveals the save button. Rechecking an already
+        /// checked button raises no Checked event, so the button stays hidden.
+        /// </summary>
+        private void rdo_duplicate_move_Checked(object sender, RoutedEventArgs e)
+        {
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                btn_saveSettings.Visibility = Visibility.Visible;
+            }));
+        }
+
+        private void rdo_duplicate_movenot_Checked(object sender, RoutedEventArgs e)
+        {
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                btn_saveSettings.Visibility = Visibility.Visible;
+            }));
+        }
+
+        private void rdo_handleWODate_move_Checked(object sender, RoutedEventArgs e)
+        {
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                btn_saveSettings.Visibility = Visibility.Visible;
+            }));
+        }
+
+        private void rdo_handleWODate_movenot_Checked(object sender, RoutedEventArgs e)
+        {
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                btn_saveSettings.Visibility = Visibility.Visible;
+            }));
+        }
+
+        private void rdo_defaultFormat_Checked(object sender, RoutedEventArgs e)
+        {
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                btn_saveSettings.Visibility = Visibility.Visible;
+            }));
+        }
+
+        private void rdo_defaultFormatNot_Checked(object sender, RoutedEventArgs e)
+        {
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                btn_saveSettings.Visibility = Visibility.Visible;
+            }));
+        }
+
+        #endregion
+
+        #region LAYOUT
+
+        /// <summary>
+        /// This flag stops InitializeComponent from building the tree a second time, which would
+        /// add duplicate children and attach every handler twice.
+        /// </summary>
+        private bool _contentLoaded;
+
+        internal Grid grid_DashboardAndPhotos;
+        internal Label lbl_Dashboard;
+        internal Label lbl_Photos;
+        internal Label lbl_PhotosCount;
+        internal Label lbl_Backup;
+        internal System.Windows.Shapes.Rectangle separator_Photos;
+        internal System.Windows.Shapes.Rectangle separator_Backup;
+        internal Grid grid_PhotosItems;
+        internal ScrollViewer scroll_PhotosControls;
+        internal Grid grid_DisplayPhotos;
+        internal Label lbl_ShowFolderName;
+        internal Label lbl_ShowFolderPhotoCount;
+        internal ScrollViewer scrlViewerPhoto;
+        internal ItemsControl UploadList;
+        internal Button btn_PrevPage;
+        internal TextBox txb_showingPage;
+        internal Button btn_NextPage;
+        internal Grid grid_AllPhotosHome;
+        internal Label lbl_ShowTotalPhotosCount;
+        internal StackPanel parentPanle_ByDate;
+        internal Label lbl_ByDateHeader;
+        internal ScrollViewer scrlViewerAllPhotosHome_ByDate;
+        internal WrapPanel wrapPanel_ByDate;
+        internal StackPanel parentPanle_ByPlace;
+        internal Label lbl_ByPlaceHeader;
+        internal ScrollViewer scrlViewerAllPhotosHome_ByPlace;
+        internal WrapPanel wrapPanel_ByPlace;
+        internal StackPanel parentPanle_ByCustom;
+        internal Label lbl_ByCustomHeader;
+        internal ScrollViewer scrlViewerAllPhotosHome_ByCustom;
+        internal WrapPanel wrapPanel_ByCustom;
+        internal Grid grid_MyAccount;
+        internal TextBlock txb_DateJoined;
+        internal TextBlock txb_EmailAddress;
+        internal TextBlock txb_AccountType;
+        internal TextBlock txb_totalOrganizedPhotos;
+        internal TextBlock txb_Destinations;
+        internal TextBlock txb_AccountsOrganized;
+        internal TextBlock txb_SourcesOrganized;
+        /// <summary>
+        /// This image is wired to the help window's close handler.
+        /// </summary>
+        internal Image img_CloseMyAccunt;
+        internal Grid grid_SplashScreen;
+        internal Grid grid_BackUp;
+        internal CheckBox checkBox_FLICKR;
+        internal CheckBox checkBox_SMUGMUG;
+        internal Label lbl_FlickrName_upload;
+        internal Label lbl_SmugmugName_upload;
+        internal TextBlock txt_backupstatusText;
+        internal GroupBox group_statusHeader;
+        internal ScrollViewer scrl_foldersToUpload;
+        internal Label lbl_TotalBackedUp;
+        internal Grid grid_MAINlogin;
+        internal Label lbl_Login;
+        internal Label lbl_Register;
+        internal TextBox txb_loginEmail;
+        internal PasswordBox txb_loginPwd;
+        internal Image img_Login;
+        internal TextBlock linkLbl_forgotPwd;
+        internal Hyperlink hyperlink_forgotPwd;
+        internal Label lbl_SigningIn;
+        internal TextBox txb_registerEmail;
+        internal PasswordBox txb_registerPwd;
+        internal PasswordBox txb_registerConfPwd;
+        internal Image img_Register;
+        internal Label lbl_SigningUp;
+        internal Label lbl_ShowErrorMsg;
+        internal Grid grid_Help;
+        internal Image img_CloseHelp;
+        internal Grid grid_DashboardItems;
+        internal Grid grid_ConnectSource;
+        internal Image btn_ChooseFolderMain_Source;
+        internal Image btn_ChooseAccountMain_Source;
+        internal ScrollViewer scroll_AddedFolderAndAccountCollection;
+        internal Image btn_ChooseDestinationFolder;
+        internal Image img_DestinationFolder;
+        internal Label lbl_DestinationFolderName;
+        internal Label lbl_statusDestination;
+        internal Image img_removeDestinationFolder;
+        internal Label lbl_DestinationFolderFullPath;
+        internal Grid grid_showQuotaExpireInfo;
+        internal TextBlock lbl_exhaustedText;
+        internal Hyperlink HyperLink_GoPremium_grid;
+        internal Image btn_StartOrganize;
+        internal TextBlock lblFileStatus;
+        internal Label lbl_totalOrganizedToShowInApp;
+        internal TextBlock linkLbl_GoPremium;
+        internal Hyperlink HyperLink_GoPremium;
+        internal Grid grid_TopMenu;
+        internal Image img_MainLogo;
+        internal Label lbl_UserName;
+        internal TextBlock linkLbl_MyAccount;
+        internal Hyperlink HyperLink_MyAccount;
+        internal TextBlock linkLbl_Settings;
+        internal Hyperlink HyperLink_Settings;
+        internal TextBlock linkLbl_HelpCenter;
+        internal Hyperlink HyperLink_HelpCenter;
+        internal TextBlock linkLbl_Logout;
+        internal Hyperlink HyperLink_Logout;
+        internal Grid grid_Settings;
+        internal Grid grid_SettingsMain;
+        internal Image btn_saveSettings;
+        internal RadioButton rdo_duplicate_move;
+        internal RadioButton rdo_duplicate_movenot;
+        internal RadioButton rdo_handleWODate_move;
+        internal RadioButton rdo_handleWODate_movenot;
+        internal RadioButton rdo_defaultFormat;
+        internal RadioButton rdo_defaultFormatNot;
+        /// <summary>
+        /// Both this button's Checked event and rdo_defaultFormatNot's are handled by
+        /// rdo_defaultFormatNot_Checked, which only reveals the save button.
+        /// </summary>
+        internal RadioButton rdo_formatInNumbers;
+
+        /// <summary>
+        /// The whole tree is built in code. Each page grid is added to the same root Grid, so they
+        /// all overlap in one cell and later additions draw on top of earlier ones; visibility
+        /// decides which page shows. Each control must be created before its event handler is
+        /// attached.
+        /// </summary>
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+                return;
+            _contentLoaded = true;
+
+            this.Closing += new CancelEventHandler(Window_Closing);
+            this.Loaded += new RoutedEventHandler(Window_Loaded);
+
+            Grid root = new Grid();
+            this.Content = root;
+
+            // dashboard and photos
+            grid_DashboardAndPhotos = new Grid();
+            root.Children.Add(grid_DashboardAndPhotos);
+
+            lbl_Dashboard = new Label { Content = "Dashboard" };
+            lbl_Dashboard.MouseLeftButtonDown += new MouseButtonEventHandler(lbl_Dashboard_MouseLeftButtonDown);
+            grid_DashboardAndPhotos.Children.Add(lbl_Dashboard);
+
+            lbl_Photos = new Label { Content = "Photos" };
+            lbl_Photos.MouseLeftButtonDown += new MouseButtonEventHandler(lbl_Photos_MouseLeftButtonDown);
+            grid_DashboardAndPhotos.Children.Add(lbl_Photos);
+
+            lbl_PhotosCount = new Label();
+            grid_DashboardAndPhotos.Children.Add(lbl_PhotosCount);
+
+            lbl_Backup = new Label { Content = "Backup" };
+            lbl_Backup.MouseLeftButtonDown += new MouseButtonEventHandler(lbl_Backup_MouseLeftButtonDown);
+            grid_DashboardAndPhotos.Children.Add(lbl_Backup);
+
+            separator_Photos = new System.Windows.Shapes.Rectangle();
+            grid_DashboardAndPhotos.Children.Add(separator_Photos);
+
+            separator_Backup = new System.Windows.Shapes.Rectangle();
+            grid_DashboardAndPhotos.Children.Add(separator_Backup);
+
+            grid_PhotosItems = new Grid();
+            grid_DashboardAndPhotos.Children.Add(grid_PhotosItems);
+
+            scroll_PhotosControls = new ScrollViewer();
+            grid_PhotosItems.Children.Add(scroll_PhotosControls);
+
+            // folder photos
+            grid_DisplayPhotos = new Grid();
+            root.Children.Add(grid_DisplayPhotos);
+
+            lbl_ShowFolderName = new Label();
+            grid_DisplayPhotos.Children.Add(lbl_ShowFolderName);
+
+            lbl_ShowFolderPhotoCount = new Label();
+            grid_DisplayPhotos.Children.Add(lbl_ShowFolderPhotoCount);
+
+            scrlViewerPhoto = new ScrollViewer();
+            grid_DisplayPhotos.Children.Add(scrlViewerPhoto);
+
+            UploadList = new ItemsControl();
+            FrameworkElementFactory selectedImage = new FrameworkElementFactory(typeof(Image));
+            selectedImage.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(img_Selected_MouseLeftButtonDown));
+            UploadList.ItemTemplate = new DataTemplate { VisualTree = selectedImage };
+            scrlViewerPhoto.Content = UploadList;
+
+            btn_PrevPage = new Button();
+            btn_PrevPage.Click += new RoutedEventHandler(btn_PrevPage_Click);
+            grid_DisplayPhotos.Children.Add(btn_PrevPage);
+
+            txb_showingPage = new TextBox();
+            grid_DisplayPhotos.Children.Add(txb_showingPage);
+
+            btn_NextPage = new Button();
+            btn_NextPage.Click += new RoutedEventHandler(btn_NextPage_Click);
+            grid_DisplayPhotos.Children.Add(btn_NextPage);
+
+            // all photos home
+            grid_AllPhotosHome = new Grid();
+            root.Children.Add(grid_AllPhotosHome);
+
+            lbl_ShowTotalPhotosCount = new Label();
+            grid_AllPhotosHome.Children.Add(lbl_ShowTotalPhotosCount);
+
+            parentPanle_ByDate = new StackPanel();
+            grid_AllPhotosHome.Children.Add(parentPanle_ByDate);
+            lbl_ByDateHeader = new Label();
+            parentPanle_ByDate.Children.Add(lbl_ByDateHeader);
+            scrlViewerAllPhotosHome_ByDate = new ScrollViewer();
+            parentPanle_ByDate.Children.Add(scrlViewerAllPhotosHome_ByDate);
+            wrapPanel_ByDate = new WrapPanel();
+            scrlViewerAllPhotosHome_ByDate.Content = wrapPanel_ByDate;
+
+            parentPanle_ByPlace = new StackPanel();
+            grid_AllPhotosHome.Children.Add(parentPanle_ByPlace);
+            lbl_ByPlaceHeader = new Label();
+            parentPanle_ByPlace.Children.Add(lbl_ByPlaceHeader);
+            scrlViewerAllPhotosHome_ByPlace = new ScrollViewer();
+            parentPanle_ByPlace.Children.Add(scrlViewerAllPhotosHome_ByPlace);
+            wrapPanel_ByPlace = new WrapPanel();
+            scrlViewerAllPhotosHome_ByPlace.Content = wrapPanel_ByPlace;
+
+            parentPanle_ByCustom = new StackPanel();
+            grid_AllPhotosHome.Children.Add(parentPanle_ByCustom);
+            lbl_ByCustomHeader = new Label();
+            parentPanle_ByCustom.Children.Add(lbl_ByCustomHeader);
+            scrlViewerAllPhotosHome_ByCustom = new ScrollViewer();
+            parentPanle_ByCustom.Children.Add(scrlViewerAllPhotosHome_ByCustom);
+            wrapPanel_ByCustom = new WrapPanel();
+            scrlViewerAllPhotosHome_ByCustom.Content = wrapPanel_ByCustom;
+
+            // my account
+            grid_MyAccount = new Grid();
+            root.Children.Add(grid_MyAccount);
+
+            txb_DateJoined = new TextBlock();
+            grid_MyAccount.Children.Add(txb_DateJoined);
+            txb_EmailAddress = new TextBlock();
+            grid_MyAccount.Children.Add(txb_EmailAddress);
+            txb_AccountType = new TextBlock();
+            grid_MyAccount.Children.Add(txb_AccountType);
+            txb_totalOrganizedPhotos = new TextBlock();
+            grid_MyAccount.Children.Add(txb_totalOrganizedPhotos);
+            txb_Destinations = new TextBlock();
+            grid_MyAccount.Children.Add(txb_Destinations);
+            txb_AccountsOrganized = new TextBlock();
+            grid_MyAccount.Children.Add(txb_AccountsOrganized);
+            txb_SourcesOrganized = new TextBlock();
+            grid_MyAccount.Children.Add(txb_SourcesOrganized);
+
+            img_CloseMyAccunt = new Image();
+            img_CloseMyAccunt.MouseLeftButtonDown += new MouseButtonEventHandler(img_CloseHelp_MouseLeftButtonDown);
+            grid_MyAccount.Children.Add(img_CloseMyAccunt);
+
+            // splash screen
+            grid_SplashScreen = new Grid();
+            root.Children.Add(grid_SplashScreen);
+
+            // backup
+            grid_BackUp = new Grid();
+            root.Children.Add(grid_BackUp);
+
+            checkBox_FLICKR = new CheckBox();
+            checkBox_FLICKR.Checked += new RoutedEventHandler(checkBox_FLICKR_Checked);
+            checkBox_FLICKR.Unchecked += new RoutedEventHandler(checkBox_FLICKR_Unchecked);
+            grid_BackUp.Children.Add(checkBox_FLICKR);
+
+            checkBox_SMUGMUG = new CheckBox();
+            checkBox_SMUGMUG.Checked += new RoutedEventHandler(checkBox_SMUGMUG_Checked);
+            checkBox_SMUGMUG.Unchecked += new RoutedEventHandler(checkBox_SMUGMUG_Unchecked);
+            grid_BackUp.Children.Add(checkBox_SMUGMUG);
+
+            lbl_FlickrName_upload = new Label();
+            grid_BackUp.Children.Add(lbl_FlickrName_upload);
+            lbl_SmugmugName_upload = new Label();
+            grid_BackUp.Children.Add(lbl_SmugmugName_upload);
+            txt_backupstatusText = new TextBlock();
+            grid_BackUp.Children.Add(txt_backupstatusText);
+
+            group_statusHeader = new GroupBox();
+            grid_BackUp.Children.Add(group_statusHeader);
+            scrl_foldersToUpload = new ScrollViewer();
+            group_statusHeader.Content = scrl_foldersToUpload;
+
+            lbl_TotalBackedUp = new Label();
+            grid_BackUp.Children.Add(lbl_TotalBackedUp);
+
+            // login and register
+            grid_MAINlogin = new Grid();
+            root.Children.Add(grid_MAINlogin);
+
+            lbl_Login = new Label { Content = "Login" };
+            grid_MAINlogin.Children.Add(lbl_Login);
+            lbl_Register = new Label { Content = "Register" };
+            grid_MAINlogin.Children.Add(lbl_Register);
+
+            txb_loginEmail = new TextBox();
+            txb_loginEmail.KeyDown += new KeyEventHandler(txb_loginEmail_KeyDown);
+            grid_MAINlogin.Children.Add(txb_loginEmail);
+
+            txb_loginPwd = new PasswordBox();
+            txb_loginPwd.KeyDown += new KeyEventHandler(txb_loginPwd_KeyDown);
+            grid_MAINlogin.Children.Add(txb_loginPwd);
+
+            img_Login = new Image();
+            img_Login.MouseLeftButtonDown += new MouseButtonEventHandler(img_Login_MouseLeftButtonDown);
+            grid_MAINlogin.Children.Add(img_Login);
+
+            linkLbl_forgotPwd = new TextBlock();
+            hyperlink_forgotPwd = new Hyperlink(new Run("Forgot password?"));
+            hyperlink_forgotPwd.Click += new RoutedEventHandler(hyperlink_forgotPwd_Click);
+            linkLbl_forgotPwd.Inlines.Add(hyperlink_forgotPwd);
+            grid_MAINlogin.Children.Add(linkLbl_forgotPwd);
+
+            lbl_SigningIn = new Label();
+            grid_MAINlogin.Children.Add(lbl_SigningIn);
+
+            txb_registerEmail = new TextBox();
+            txb_registerEmail.KeyDown += new KeyEventHandler(txb_registerEmail_KeyDown);
+            grid_MAINlogin.Children.Add(txb_registerEmail);
+
+            txb_registerPwd = new PasswordBox();
+            txb_registerPwd.KeyDown += new KeyEventHandler(txb_registerPwd_KeyDown);
+            grid_MAINlogin.Children.Add(txb_registerPwd);
+
+            txb_registerConfPwd = new PasswordBox();
+            txb_registerConfPwd.KeyDown += new KeyEventHandler(txb_registerConfPwd_KeyDown);
+            grid_MAINlogin.Children.Add(txb_registerConfPwd);
+
+            img_Register = new Image();
+            img_Register.MouseLeftButtonDown += new MouseButtonEventHandler(img_Register_MouseLeftButtonDown);
+            grid_MAINlogin.Children.Add(img_Register);
+
+            lbl_SigningUp = new Label();
+            grid_MAINlogin.Children.Add(lbl_SigningUp);
+            lbl_ShowErrorMsg = new Label();
+            grid_MAINlogin.Children.Add(lbl_ShowErrorMsg);
+
+            // help
+            grid_Help = new Grid();
+            root.Children.Add(grid_Help);
+
+            img_CloseHelp = new Image();
+            img_CloseHelp.MouseLeftButtonDown += new MouseButtonEventHandler(img_CloseHelp_MouseLeftButtonDown);
+            grid_Help.Children.Add(img_CloseHelp);
+
+            // dashboard items
+            grid_DashboardItems = new Grid();
+            root.Children.Add(grid_DashboardItems);
+
+            grid_ConnectSource = new Grid();
+            grid_DashboardItems.Children.Add(grid_ConnectSource);
+
+            btn_ChooseFolderMain_Source = new Image();
+            btn_ChooseFolderMain_Source.MouseLeftButtonDown += new MouseButtonEventHandler(btn_ChooseFolderMain_Source_MouseLeftButtonDown);
+            grid_ConnectSource.Children.Add(btn_ChooseFolderMain_Source);
+
+            btn_ChooseAccountMain_Source = new Image();
+            btn_ChooseAccountMain_Source.MouseLeftButtonDown += new MouseButtonEventHandler(btn_ChooseAccountMain_Source_MouseLeftButtonDown);
+            grid_ConnectSource.Children.Add(btn_ChooseAccountMain_Source);
+
+            scroll_AddedFolderAndAccountCollection = new ScrollViewer();
+            grid_ConnectSource.Children.Add(scroll_AddedFolderAndAccountCollection);
+
+            btn_ChooseDestinationFolder = new Image();
+            btn_ChooseDestinationFolder.MouseLeftButtonDown += new MouseButtonEventHandler(btn_ChooseDestinationFolder_MouseLeftButtonDown);
+            grid_DashboardItems.Children.Add(btn_ChooseDestinationFolder);
+
+            img_DestinationFolder = new Image();
+            grid_DashboardItems.Children.Add(img_DestinationFolder);
+
+            lbl_DestinationFolderName = new Label();
+            lbl_DestinationFolderName.MouseLeftButtonDown += new MouseButtonEventHandler(lbl_DestinationFolderName_MouseLeftButtonDown);
+            grid_DashboardItems.Children.Add(lbl_DestinationFolderName);
+
+            lbl_statusDestination = new Label();
+            grid_DashboardItems.Children.Add(lbl_statusDestination);
+
+            img_removeDestinationFolder = new Image();
+            img_removeDestinationFolder.MouseLeftButtonDown += new MouseButtonEventHandler(img_removeDestinationFolder_MouseLeftButtonDown);
+            grid_DashboardItems.Children.Add(img_removeDestinationFolder);
+
+            lbl_DestinationFolderFullPath = new Label();
+            grid_DashboardItems.Children.Add(lbl_DestinationFolderFullPath);
+
+            grid_showQuotaExpireInfo = new Grid();
+            grid_showQuotaExpireInfo.MouseLeftButtonDown += new MouseButtonEventHandler(grid_showQuotaExpireInfo_MouseLeftButtonDown);
+            grid_DashboardItems.Children.Add(grid_showQuotaExpireInfo);
+
+            lbl_exhaustedText = new TextBlock();
+            HyperLink_GoPremium_grid = new Hyperlink(new Run("Go Premium"));
+            lbl_exhaustedText.Inlines.Add(HyperLink_GoPremium_grid);
+            grid_showQuotaExpireInfo.Children.Add(lbl_exhaustedText);
+
+            btn_StartOrganize = new Image();
+            btn_StartOrganize.MouseLeftButtonDown += new MouseButtonEventHandler(btn_StartOrganize_MouseLeftButtonDown);
+            grid_DashboardItems.Children.Add(btn_StartOrganize);
+
+            lblFileStatus = new TextBlock();
+            grid_DashboardItems.Children.Add(lblFileStatus);
+
+            lbl_totalOrganizedToShowInApp = new Label();
+            grid_DashboardItems.Children.Add(lbl_totalOrganizedToShowInApp);
+
+            linkLbl_GoPremium = new TextBlock();
+            HyperLink_GoPremium = new Hyperlink(new Run("Go Premium"));
+            HyperLink_GoPremium.Click += new RoutedEventHandler(HyperLink_GoPremium_Click);
+            linkLbl_GoPremium.Inlines.Add(HyperLink_GoPremium);
+            grid_DashboardItems.Children.Add(linkLbl_GoPremium);
+
+            // top menu
+            grid_TopMenu = new Grid();
+            root.Children.Add(grid_TopMenu);
+
+            img_MainLogo = new Image();
+            img_MainLogo.MouseLeftButtonDown += new MouseButtonEventHandler(img_MainLogo_MouseLeftButtonDown);
+            grid_TopMenu.Children.Add(img_MainLogo);
+
+            lbl_UserName = new Label();
+            grid_TopMenu.Children.Add(lbl_UserName);
+
+            linkLbl_MyAccount = new TextBlock();
+            HyperLink_MyAccount = new Hyperlink(new Run("My Account"));
+            HyperLink_MyAccount.Click += new RoutedEventHandler(HyperLink_MyAccount_Click);
+            linkLbl_MyAccount.Inlines.Add(HyperLink_MyAccount);
+            grid_TopMenu.Children.Add(linkLbl_MyAccount);
+
+            linkLbl_Settings = new TextBlock();
+            HyperLink_Settings = new Hyperlink(new Run("Settings"));
+            HyperLink_Settings.Click += new RoutedEventHandler(HyperLink_Settings_Click);
+            linkLbl_Settings.Inlines.Add(HyperLink_Settings);
+            grid_TopMenu.Children.Add(linkLbl_Settings);
+
+            linkLbl_HelpCenter = new TextBlock();
+            HyperLink_HelpCenter = new Hyperlink(new Run("Help Center"));
+            HyperLink_HelpCenter.Click += new RoutedEventHandler(HyperLink_HelpCenter_Click);
+            linkLbl_HelpCenter.Inlines.Add(HyperLink_HelpCenter);
+            grid_TopMenu.Children.Add(linkLbl_HelpCenter);
+
+            linkLbl_Logout = new TextBlock();
+            HyperLink_Logout = new Hyperlink(new Run("Logout"));
+            HyperLink_Logout.Click += new RoutedEventHandler(HyperLink_Logout_Click);
+            linkLbl_Logout.Inlines.Add(HyperLink_Logout);
+            grid_TopMenu.Children.Add(linkLbl_Logout);
+
+            // settings
+            grid_Settings = new Grid();
+            root.Children.Add(grid_Settings);
+
+            grid_SettingsMain = new Grid();
+            grid_Settings.Children.Add(grid_SettingsMain);
+
+            btn_saveSettings = new Image();
+            btn_saveSettings.MouseLeftButtonDown += new MouseButtonEventHandler(btn_saveSettings_MouseLeftButtonDown);
+            grid_SettingsMain.Children.Add(btn_saveSettings);
+
+            rdo_duplicate_move = new RadioButton { GroupName = "DuplicateFiles" };
+            rdo_duplicate_move.Checked += new RoutedEventHandler(rdo_duplicate_move_Checked);
+            grid_SettingsMain.Children.Add(rdo_duplicate_move);
+
+            rdo_duplicate_movenot = new RadioButton { GroupName = "DuplicateFiles" };
+            rdo_duplicate_movenot.Checked += new RoutedEventHandler(rdo_duplicate_movenot_Checked);
+            grid_SettingsMain.Children.Add(rdo_duplicate_movenot);
+
+            rdo_handleWODate_move = new RadioButton { GroupName = "UndatedFiles" };
+            rdo_handleWODate_move.Checked += new RoutedEventHandler(rdo_handleWODate_move_Checked);
+            grid_SettingsMain.Children.Add(rdo_handleWODate_move);
+
+            rdo_handleWODate_movenot = new RadioButton { GroupName = "UndatedFiles" };
+            rdo_handleWODate_movenot.Checked += new RoutedEventHandler(rdo_handleWODate_movenot_Checked);
+            grid_SettingsMain.Children.Add(rdo_handleWODate_movenot);
+
+            rdo_defaultFormat = new RadioButton { GroupName = "FolderFormat" };
+            rdo_defaultFormat.Checked += new RoutedEventHandler(rdo_defaultFormat_Checked);
+            grid_SettingsMain.Children.Add(rdo_defaultFormat);
+
+            rdo_defaultFormatNot = new RadioButton { GroupName = "FolderFormat" };
+            rdo_defaultFormatNot.Checked += new RoutedEventHandler(rdo_defaultFormatNot_Checked);
+            grid_SettingsMain.Children.Add(rdo_defaultFormatNot);
+
+            rdo_formatInNumbers = new RadioButton { GroupName = "NumberFormat" };
+            rdo_formatInNumbers.Checked += new RoutedEventHandler(rdo_defaultFormatNot_Checked);
+            grid_SettingsMain.Children.Add(rdo_formatInNumbers);
+        }
+
+        #endregion
+
+        public enum Platform
+        {
+            Windows, Linux, Mac
+        }
+    }
+}
