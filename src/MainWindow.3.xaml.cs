@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.IO;
 using System.Globalization;
-using Facebook;
 using Microsoft.Win32;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;

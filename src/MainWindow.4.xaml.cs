@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.ComponentModel;
 using System.Windows.Threading;
-using Facebook;
 using System.Windows.Controls.Primitives;
 using FlickrNet;
 namespace Organizer

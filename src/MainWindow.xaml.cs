@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Forms;
-using Truorganizer;
 
 namespace Organizer
 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Organizer.Classes;
 using System.Windows;
 using Organizer.Properties;
 

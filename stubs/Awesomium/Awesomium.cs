@@ -1,0 +1,2 @@
+namespace Awesomium.Core { }
+namespace Awesomium.Windows.Controls { }

@@ -1,0 +1,2 @@
+// PLACEHOLDER: the StatsConst work writes the stand-in server here.
+return;
