@@ -57,6 +57,7 @@ namespace Organizer
                     System.Windows.MessageBox.Show("Tru is already running! ", "Tru already running", MessageBoxButton.OK, MessageBoxImage.Warning);
                     processCur.GetType();
                     SetForegroundWindow(hWnd);
+                    Environment.Exit(0);
 
                 }
             }
@@ -78,6 +79,7 @@ namespace Organizer
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            new MainWindow().Show();
         }
 
         public void check()
