@@ -467,7 +467,7 @@ namespace Organizer
             {
                 try
                 {
-                    var webRequest = (HttpWebRequest)WebRequest.Create("http://www.photo-updates.example/setupfiles/update/windows/Organizer_new_version.txt");
+                    var webRequest = (HttpWebRequest)WebRequest.Create(StatsConst.UpdateServerUrl + "setupfiles/update/windows/Organizer_new_version.txt");
 
                     var response = (HttpWebResponse)webRequest.GetResponse();
                     var sr = new StreamReader(response.GetResponseStream());
@@ -492,7 +492,7 @@ namespace Organizer
                             try
                             {
                                 WebClient client = new WebClient();
-                                client.DownloadFile("http://www.photo-updates.example/setupfiles/update/windows/downloadDll.exe", Path.GetTempPath() + "downloadDll.exe");
+                                client.DownloadFile(StatsConst.UpdateServerUrl + "setupfiles/update/windows/downloadDll.exe", Path.GetTempPath() + "downloadDll.exe");
                                 if (GetOSName() == "Windows Vista")
                                 {
                                     ProcessStartInfo startInfo = new ProcessStartInfo();
@@ -542,7 +542,7 @@ namespace Organizer
             {
                 try
                 {
-                    var webRequest = (HttpWebRequest)WebRequest.Create("http://www.photo-updates.example/setupfiles/update/windows/Organizer_new_version.txt");
+                    var webRequest = (HttpWebRequest)WebRequest.Create(StatsConst.UpdateServerUrl + "setupfiles/update/windows/Organizer_new_version.txt");
 
                     var response = (HttpWebResponse)webRequest.GetResponse();
                     var sr = new StreamReader(response.GetResponseStream());
@@ -567,7 +567,7 @@ namespace Organizer
                             try
                             {
                                 WebClient client = new WebClient();
-                                client.DownloadFile("http://www.photo-updates.example/setupfiles/update/windows/downloadDll.exe", Path.GetTempPath() + "downloadDll.exe");
+                                client.DownloadFile(StatsConst.UpdateServerUrl + "setupfiles/update/windows/downloadDll.exe", Path.GetTempPath() + "downloadDll.exe");
                                 if (GetOSName() == "Windows Vista")
                                 {
                                     ProcessStartInfo startInfo = new ProcessStartInfo();
