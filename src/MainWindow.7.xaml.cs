@@ -32,9 +32,10 @@ namespace Organizer
         /// <summary>Checks the fields, then runs the worker with { email, password }; a fault goes to lbl_ShowErrorMsg.</summary>
         private void startSignIn(BackgroundWorker worker, Label progress, string progressText, string email, string pwd, string confPwd)
         {
-            showSignInError(!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$") ? "Please enter a valid email address." :
-                pwd == "" ? "Please enter a password." : pwd != confPwd ? "The passwords do not match." : "");
-            if (lbl_ShowErrorMsg.Visibility == Visibility.Visible || worker.IsBusy) return;
+            string error = !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$") ? "Please enter a valid email address." :
+                pwd == "" ? "Please enter a password." : pwd != confPwd ? "The passwords do not match." : "";
+            showSignInError(error);
+            if (error != "" || worker.IsBusy) return;
             progress.Content = progressText;
             progress.Visibility = Visibility.Visible;
             worker.RunWorkerAsync(new string[] { email, pwd });
