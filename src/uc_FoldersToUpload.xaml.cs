@@ -143,7 +143,8 @@ namespace Organizer
 				// Only top-level files are listed; photos in subfolders are not picked up for this
 				// panel.
 				string[] files = Directory.GetFiles(fullFolderPathToShow);
-				if (!flickrUploaderHelper.validateFlickr())
+				// Files are listed when there is an account to back up to.
+				if (flickrUploaderHelper.validateFlickr() || IsSmugmugConnected())
 				{
 					foreach (string file in files)
 					{
