@@ -1152,10 +1152,10 @@ namespace Organizer
                         }
                         else
                         {
-                            // This walks from index*items_per_page down to just above
-                            // (index-1)*items_per_page, so the page is filled in reverse order.
-                            // For example, index 2 with 10 per page reads items 20 down to 11.
-                            for (int i = (StatsConst.currentPageIndex) * StatsConst.items_per_page; i > StatsConst.items_per_page * (StatsConst.currentPageIndex - 1); i--)
+                            // Page number index covers (index-1)*items_per_page up to
+                            // index*items_per_page - 1. For example, index 2 with 10 per page
+                            // reads items 10 to 19.
+                            for (int i = (StatsConst.currentPageIndex - 1) * StatsConst.items_per_page; i < StatsConst.items_per_page * StatsConst.currentPageIndex; i++)
                             {
                                 list_local.Add(list[i]);
                             }

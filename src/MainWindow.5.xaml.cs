@@ -105,26 +105,7 @@ namespace Organizer
                 // stored for this email.
                 loadSettings(StatsConst.Organizer_UserEmail);
 
-                //CLOSE HELP WINDOW
-                bgw_closeHelp = new BackgroundWorker();
-                bgw_closeHelp.DoWork += new DoWorkEventHandler(bgw_closeHelp_DoWork);
-                bgw_closeHelp.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgw_closeHelp_RunWorkerCompleted);
-                // On the UI thread Dispatcher.Invoke runs synchronously, so the dashboard is
-                // visible before the close worker starts.
-                this.Dispatcher.Invoke(new Action(() =>
-                {
-                    AllGridCoolapsed();
-                    TopMenuIcon_Non_Active();
-                    AllGridCoolapsed();
-                    grid_TopMenu.Visibility = Visibility.Visible;
-                    grid_DashboardAndPhotos.Visibility = Visibility.Visible;
-                    grid_DashboardItems.Visibility = Visibility.Visible;
-                    separator_Photos.Visibility = Visibility.Hidden;
-                }));
-
-                if (!bgw_closeHelp.IsBusy)
-                    bgw_closeHelp.RunWorkerAsync("close");
-                //close help window end.
+                closeHelpWindow();
             }
             catch (Exception ex)
             { }
@@ -370,7 +351,9 @@ namespace Organizer
             grid_DisplayPhotos.Children.Add(scrlViewerPhoto);
 
             UploadList = new ItemsControl();
+            UploadList.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding());
             FrameworkElementFactory selectedImage = new FrameworkElementFactory(typeof(Image));
+            selectedImage.SetBinding(Image.SourceProperty, new System.Windows.Data.Binding("Thumbnail"));
             selectedImage.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(img_Selected_MouseLeftButtonDown));
             UploadList.ItemTemplate = new DataTemplate { VisualTree = selectedImage };
             scrlViewerPhoto.Content = UploadList;
@@ -580,6 +563,7 @@ namespace Organizer
 
             lbl_exhaustedText = new TextBlock();
             HyperLink_GoPremium_grid = new Hyperlink(new Run("Go Premium"));
+            HyperLink_GoPremium_grid.Click += new RoutedEventHandler(HyperLink_GoPremium_Click);
             lbl_exhaustedText.Inlines.Add(HyperLink_GoPremium_grid);
             grid_showQuotaExpireInfo.Children.Add(lbl_exhaustedText);
 

@@ -47,6 +47,8 @@ namespace Organizer
                 {
                     img_AddCustom.Visibility = System.Windows.Visibility.Visible;
                     img_UpDownArrow.Visibility = System.Windows.Visibility.Hidden;
+                    // The click handler reads the arrow's image, so the hidden arrow needs one too.
+                    img_UpDownArrow.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Images/up-arrow.png"));
                     lbl_Name.ToolTip = "Click to view your custom folders and photos.";
                     img_typeIcon.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Images/custom-icon.png"));
                     // Publishes this row's arrow image through StatsConst, one slot per grouping;
