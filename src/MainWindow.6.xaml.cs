@@ -279,7 +279,9 @@ namespace Organizer
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            notify.Dispose();
+            // notify is null when the constructor failed before creating it.
+            if (notify != null)
+                notify.Dispose();
             base.OnClosed(e);
         }
 
