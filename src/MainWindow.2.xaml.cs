@@ -229,6 +229,7 @@ namespace Organizer
                     grid_TopMenu.Visibility = System.Windows.Visibility.Visible;
                     grid_DashboardAndPhotos.Visibility = System.Windows.Visibility.Visible;
                     grid_DashboardItems.Visibility = System.Windows.Visibility.Visible;
+                    btn_StartOrganize.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(organizeButtonUri));
 
                     lbl_UserName.Content = "Welcome, " + userName;
                     StatsConst.Organizer_UserEmail = userName;
@@ -808,6 +809,13 @@ namespace Organizer
         }
         private void OnChanged(object source, System.IO.FileSystemEventArgs e)
         {
+            try
+            {
+                if (!bgw_checkModifiedDirectory.IsBusy) bgw_checkModifiedDirectory.RunWorkerAsync();
+            }
+            catch (Exception ex)
+            {
+            }
         }
 
         public void showFileStatusLblAndProgress()
