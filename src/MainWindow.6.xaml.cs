@@ -192,15 +192,15 @@ namespace Organizer
             grid_Help.Visibility = Visibility.Visible;
         }
 
-        /// <summary>
-        /// Closes help or my account (and ends a settings save): back to the dashboard, then the
-        /// quota is checked again with the source "close".
-        /// </summary>
         private void img_CloseHelp_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             closeHelpWindow();
         }
 
+        /// <summary>
+        /// Back to the dashboard (closing help or my account, the Dashboard tab, the logo, the end
+        /// of a settings save), then the quota is checked again with the source "close".
+        /// </summary>
         private void closeHelpWindow()
         {
             //CLOSE HELP WINDOW
