@@ -1113,10 +1113,9 @@ namespace Organizer
             {
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    // The Unchecked handler is attached right after the box is checked. Setting
-                    // IsChecked to true raises Checked, not Unchecked.
+                    // Setting IsChecked to true raises Checked, not Unchecked. The Unchecked handler
+                    // is attached once, in InitializeComponent.
                     checkBox_FLICKR.IsChecked = true;
-                    checkBox_FLICKR.Unchecked += checkBox_FLICKR_Unchecked;
                 }));
             }
             catch (Exception Ex)
@@ -1130,7 +1129,6 @@ namespace Organizer
                 Dispatcher.Invoke(new Action(() =>
                 {
                     checkBox_SMUGMUG.IsChecked = true;
-                    checkBox_SMUGMUG.Unchecked += checkBox_SMUGMUG_Unchecked;
                 }));
 
             }

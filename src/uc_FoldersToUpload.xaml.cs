@@ -423,7 +423,7 @@ namespace Organizer
 					OAuthBase Base = new OAuthBase();
 					string nonce;
 					string normalizedUrl;
-					Uri uri = new Uri("https://secure.smugmug.com/services/api/json/1.3.0/?method=smugmug.albums.get");
+					Uri uri = new Uri(StatsConst.SmugmugApiUrl + "services/api/json/1.3.0/?method=smugmug.albums.get");
 					string timeStamp = Base.GenerateTimeStamp();
 					string nonce_t = Base.GenerateNonce();
 					Base.includeVersion = true;
@@ -673,7 +673,7 @@ namespace Organizer
 					string nonce;
 					string normalizedUrl;
 					// The new album is private and protected and is left out of search.
-					Uri uri = new Uri("https://secure.smugmug.com/services/api/rest/1.3.0/?method=smugmug.albums.create&Public=False&Protected=True&Searchable=False&Title=" + albumName);
+					Uri uri = new Uri(StatsConst.SmugmugApiUrl + "services/api/rest/1.3.0/?method=smugmug.albums.create&Public=False&Protected=True&Searchable=False&Title=" + albumName);
 					string timeStamp = Base.GenerateTimeStamp();
 					string nonce_t = Base.GenerateNonce();
 					Base.includeVersion = true;

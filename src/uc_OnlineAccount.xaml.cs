@@ -1514,7 +1514,7 @@ namespace Organizer
 
                 if (validateSmugmugNew(Smugmug_user_auth_Token, Smugmug_user_auth_Token_secret))
                 {
-                    JObject dataObj = JObject.Parse(getSmugmugResponse("https://secure.smugmug.com/services/api/json/1.3.0/?method=smugmug.albums.get"));
+                    JObject dataObj = JObject.Parse(getSmugmugResponse(StatsConst.SmugmugApiUrl + "services/api/json/1.3.0/?method=smugmug.albums.get"));
 
                     if (dataObj["Albums"] != null)
                     {
@@ -1527,13 +1527,13 @@ namespace Organizer
                                 albumCount++;
                                 // Each album needs both its id and its Key. Each image below needs
                                 // its id and Key for the getInfo call.
-                                JObject DataObj_photos = JObject.Parse(getSmugmugResponse("https://secure.smugmug.com/services/api/json/1.3.0/?method=smugmug.images.get&AlbumID=" + c["id"] + "&AlbumKey=" + c["Key"]));
+                                JObject DataObj_photos = JObject.Parse(getSmugmugResponse(StatsConst.SmugmugApiUrl + "services/api/json/1.3.0/?method=smugmug.images.get&AlbumID=" + c["id"] + "&AlbumKey=" + c["Key"]));
 
                                 foreach (JToken d in DataObj_photos["Album"]["Images"])
                                 {
                                     try
                                     {
-                                        JObject DataObj_photos_urlCollect = JObject.Parse(getSmugmugResponse("https://secure.smugmug.com/services/api/json/1.3.0/?method=smugmug.images.getInfo&ImageID=" + d["id"] + "&ImageKey=" + d["Key"]));
+                                        JObject DataObj_photos_urlCollect = JObject.Parse(getSmugmugResponse(StatsConst.SmugmugApiUrl + "services/api/json/1.3.0/?method=smugmug.images.getInfo&ImageID=" + d["id"] + "&ImageKey=" + d["Key"]));
                                         string photo_url = "";
                                         // Only images whose info carries an OriginalURL are
                                         // recorded. Others are passed over with no message.
@@ -1584,62 +1584,7 @@ namespace Organizer
         /// </summary>
         public bool validateSmugmugNew(string token, string secret)
         {
-            try
-            {
-                Console.WriteLine("calling validateSmugmugNew under loadSmugmugPhotoHttpUrls...");
-                OAuthBase oAuth = new OAuthBase();
-
-                string SmugmugChkTokenUrl = "https://secure.smugmug.com/services/api/json/1.3.0/?method=smugmug.auth.checkAccessToken";
-                Uri uri = new Uri(SmugmugChkTokenUrl);
-
-                string timestamp = oAuth.GenerateTimeStamp();
-                string nonce = oAuth.GenerateNonce();
-                oAuth.includeVersion = true;
-                string consumer = StatsConst.Smugmug_CONSUMER_KEY;
-                string consumerSecret = StatsConst.Smugmug_CONSUMER_SECRET;
-                string normalizedUrl;
-                string normalizedRequestParameters;
-                // A fresh timestamp and nonce per request, with an HMAC-SHA1 signature over the
-                // URL including its "method" query parameter. The same pair of tokens, trimmed,
-                // must be used for signing and for the request.
-                string signature = oAuth.GenerateSignature(uri, consumer,
-                    consumerSecret, token.Trim(), secret.Trim(), "GET", timestamp, nonce, OAuthBase.SignatureTypes.HMACSHA1, out normalizedUrl, out normalizedRequestParameters);
-
-                Console.WriteLine(DateTime.Now.ToString() + " > validateSmugmugNew");
-                // The URL is rebuilt from the normalized pieces, so the server sees exactly the
-                // parameter string that was signed. Only the signature is appended, URL-encoded.
-                string SmugmugChkTokenURL_new = normalizedUrl + "?" + normalizedRequestParameters + "&oauth_signature=" + oAuth.UrlEncode(signature);
-                Uri uri1 = new Uri(SmugmugChkTokenURL_new);
-                var hwr = (HttpWebRequest)WebRequest.Create(uri1);
-                var hwresp = (HttpWebResponse)hwr.GetResponse();
-
-                var str = new StreamReader(hwresp.GetResponseStream());
-
-                string contents = str.ReadToEnd();
-                Console.WriteLine(contents);
-                str.Close();
-                // The reply counts as valid unless the text "fail" appears anywhere in it, such as
-                // a "stat":"fail" reply.
-                if (contents.Contains("fail") == false)
-                {
-                    return true;
-                }
-
-                else
-                {
-                    return false;
-                }
-            }
-
-            catch (Exception ex)
-            {
-                // The rethrow reaches loadSmugmugPhotoHttpUrls. Its outer catch ends the scan
-                // there without the token message.
-                throw ex;
-            }
-
-
-
+            return SmugmugUploadHelper.validateSmugmugNew(token, secret);
         }
 
         /// <summary>
@@ -1693,7 +1638,7 @@ namespace Organizer
 
                 OAuthBase oAuth = new OAuthBase();
 
-                string SmugmugChkTokenUrl = "https://secure.smugmug.com/services/api/json/1.3.0/?method=smugmug.auth.checkAccessToken";
+                string SmugmugChkTokenUrl = StatsConst.SmugmugApiUrl + "services/api/json/1.3.0/?method=smugmug.auth.checkAccessToken";
                 Uri uri = new Uri(SmugmugChkTokenUrl);
 
                 string timestamp = oAuth.GenerateTimeStamp();
