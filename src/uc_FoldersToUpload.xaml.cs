@@ -177,7 +177,7 @@ namespace Organizer
 								// the containing folder, which becomes the album key for this
 								// file.
 								DirectoryInfo subFolder = new DirectoryInfo(file);
-								filesToUpload objFilesToUpload = new Organizer.filesToUpload(subFolder.Parent.ToString(), file);
+								filesToUpload objFilesToUpload = new Organizer.filesToUpload(subFolder.Parent.Name, file);
 								collection_of_files.Add(objFilesToUpload);
 							}
 						}
