@@ -319,10 +319,6 @@ namespace Organizer
                 bgw_moveFilesInOrganizer.DoWork += new System.ComponentModel.DoWorkEventHandler(bgw_moveFilesInOrganizer_DoWork);
                 bgw_moveFilesInOrganizer.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bgw_moveFilesInOrganizer_RunWorkerCompleted);
 
-                bgw_forCheckUpdate = new System.ComponentModel.BackgroundWorker();
-                bgw_forCheckUpdate.DoWork += new System.ComponentModel.DoWorkEventHandler(bgw_forCheckUpdate_DoWork);
-                bgw_forCheckUpdate.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bgw_forCheckUpdate_RunWorkerCompleted);
-
                 bgw_forCheckUpdate_auto = new System.ComponentModel.BackgroundWorker();
                 bgw_forCheckUpdate_auto.DoWork += new System.ComponentModel.DoWorkEventHandler(bgw_forCheckUpdate_auto_DoWork);
                 bgw_forCheckUpdate_auto.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bgw_forCheckUpdate_auto_RunWorkerCompleted);
@@ -345,6 +341,8 @@ namespace Organizer
 
                 GetSetDestinationFolderIfExist();
                 GetAddedFoldersAndAccounts("folder");
+                // The backup accounts already connected are shown and their backup starts.
+                StartFuncForUploadThings();
                 GetAllPhotosCountOfDestinationFolder();
 
                 if (bgw_forCheckUpdate_auto.IsBusy != true) bgw_forCheckUpdate_auto.RunWorkerAsync();

@@ -400,6 +400,8 @@ namespace Organizer
             // present.
             string menuChoosen = e.Argument.ToString().Split(',')[0];
             string openOrClose = e.Argument.ToString().Split(',')[1];
+            // Closing empties the custom panel, so it is rebuilt before it opens again.
+            if (menuChoosen.ToUpper() == "BY CUSTOM" && openOrClose.ToUpper() == "OPEN") OpenCustom_SideMenu();
             load_AllPhotosControls_afterClick_DatePlace(menuChoosen, openOrClose);
         }
 
@@ -874,11 +876,10 @@ namespace Organizer
                                         try
                                         {
                                             // When neither the date nor the place panel is open,
-                                            // the custom panel is detached and emptied before it
-                                            // is re-inserted at index 3, so no duplicate parent
+                                            // the custom panel is detached before it is
+                                            // re-inserted at index 3, so no duplicate parent
                                             // exists.
                                             StatsConst.stkpnl_AllPhotoControls.Children.Remove(StatsConst.dynamicWrapPanel_customView);
-                                            StatsConst.dynamicWrapPanel_customView.Children.Clear();
                                             StatsConst.stkpnl_AllPhotoControls.Children.Insert(3, StatsConst.dynamicWrapPanel_customView);
                                         }
                                         catch (Exception)

@@ -116,6 +116,10 @@ namespace Organizer
                 bgw_logout.DoWork += new DoWorkEventHandler(bgw_logout_DoWork);
                 bgw_logout.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgw_logout_RunWorkerCompleted);
 
+                bgw_forCheckUpdate = new System.ComponentModel.BackgroundWorker();
+                bgw_forCheckUpdate.DoWork += new System.ComponentModel.DoWorkEventHandler(bgw_forCheckUpdate_DoWork);
+                bgw_forCheckUpdate.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bgw_forCheckUpdate_RunWorkerCompleted);
+
                 bgw_OnAppStart.RunWorkerAsync();
 
                 #endregion
