@@ -90,6 +90,7 @@ namespace Organizer
             {
                 intervalTimer_upload.Stop();
                 checkOnlineAccountsPhotos.Stop();
+                if (bgw_moveFilesInOrganizer != null && bgw_moveFilesInOrganizer.IsBusy) bgw_moveFilesInOrganizer.CancelAsync();
                 // Signing in again adds the handler again (stuffsOnAppStartUp).
                 checkOnlineAccountsPhotos.Elapsed -= OnElapsedTime;
                 pbmSqliteHelper.insertDeleteUpdateQuery("DELETE FROM userInfo");

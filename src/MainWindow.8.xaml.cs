@@ -130,7 +130,7 @@ namespace Organizer
                 {
                     if (!bgw_putIntoLogEntries.IsBusy) bgw_putIntoLogEntries.RunWorkerAsync(StatsConst.Organizer_UserEmail + " Organize clicked " + DateTime.Now);
                     btn_StartOrganize.Source = new BitmapImage(new Uri(pauseButtonUri));
-                    startUploader();
+                    startUploader(true);
                 }
                 else
                 {
@@ -146,9 +146,10 @@ namespace Organizer
 
         /// <summary>
         /// Starts a run of the organizer (then the backup) once a destination and a source are set
-        /// and the free quota is not spent; otherwise the button goes back to organize.
+        /// and the free quota is not spent; otherwise the button goes back to organize, saying why
+        /// only to a click (not to the 30-minute timer or the folder watcher).
         /// </summary>
-        public void startUploader()
+        public void startUploader(bool fromButton = false)
         {
             try
             {
@@ -161,7 +162,7 @@ namespace Organizer
                 if (message != "" || performQuotaFunc("organize"))
                 {
                     btn_StartOrganize.Source = new BitmapImage(new Uri(organizeButtonUri));
-                    if (message != "") MessageBox.Show(message, "Tru", MessageBoxButton.OK, MessageBoxImage.Information);
+                    if (message != "" && fromButton) MessageBox.Show(message, "Tru", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
                 if (bgw_moveFilesInOrganizer.IsBusy) return;
