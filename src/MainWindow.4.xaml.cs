@@ -1052,6 +1052,7 @@ namespace Organizer
                 dt = pbmSqliteHelper.readerQuery(sel_query);
                 Dispatcher.Invoke(new Action(() =>
                 {
+                    lbl_statusDestination.Content = dt.Rows.Count + " photos organized here";
                 }));
             }
             catch (Exception Ex)
