@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
 
 namespace Organizer
 {
@@ -85,8 +86,8 @@ namespace Organizer
                     dateFormat = 0;
                 }
 
-                // This button is the only one in the "NumberFormat" group, so clicking it never
-                // unchecks it. Once it has been checked, this branch always stores 1.
+                // This button shares the "FolderFormat" group with the two folder format buttons,
+                // so the three are one choice.
                 if (rdo_formatInNumbers.IsChecked == true)
                 {
                     StatsConst.folderNumberFormatM = true;
@@ -289,10 +290,10 @@ namespace Organizer
         internal RadioButton rdo_formatInNumbers;
 
         /// <summary>
-        /// The whole tree is built in code. Each page grid is added to the same root Grid, so they
-        /// all overlap in one cell and later additions draw on top of earlier ones; visibility
-        /// decides which page shows. Each control must be created before its event handler is
-        /// attached.
+        /// The whole tree is built in code. The root Grid has the top menu in a strip at the top,
+        /// the tab labels and photo side menu at the left, and every page grid in the one cell
+        /// that is left, where they overlap; visibility decides which page shows. Each control
+        /// must be created before its event handler is attached.
         /// </summary>
         public void InitializeComponent()
         {
@@ -353,19 +354,22 @@ namespace Organizer
             UploadList = new ItemsControl();
             UploadList.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding());
             FrameworkElementFactory selectedImage = new FrameworkElementFactory(typeof(Image));
+            selectedImage.SetValue(FrameworkElement.WidthProperty, 120.0);
+            selectedImage.SetValue(FrameworkElement.HeightProperty, 120.0);
             selectedImage.SetBinding(Image.SourceProperty, new System.Windows.Data.Binding("Thumbnail"));
             selectedImage.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(img_Selected_MouseLeftButtonDown));
             UploadList.ItemTemplate = new DataTemplate { VisualTree = selectedImage };
+            UploadList.ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(WrapPanel)));
             scrlViewerPhoto.Content = UploadList;
 
-            btn_PrevPage = new Button();
+            btn_PrevPage = new Button { Content = "Previous" };
             btn_PrevPage.Click += new RoutedEventHandler(btn_PrevPage_Click);
             grid_DisplayPhotos.Children.Add(btn_PrevPage);
 
             txb_showingPage = new TextBox();
             grid_DisplayPhotos.Children.Add(txb_showingPage);
 
-            btn_NextPage = new Button();
+            btn_NextPage = new Button { Content = "Next" };
             btn_NextPage.Click += new RoutedEventHandler(btn_NextPage_Click);
             grid_DisplayPhotos.Children.Add(btn_NextPage);
 
@@ -422,7 +426,7 @@ namespace Organizer
             txb_SourcesOrganized = new TextBlock();
             grid_MyAccount.Children.Add(txb_SourcesOrganized);
 
-            img_CloseMyAccunt = new Image();
+            img_CloseMyAccunt = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/close-icon.png")), Width = 16, Height = 16 };
             img_CloseMyAccunt.MouseLeftButtonDown += new MouseButtonEventHandler(img_CloseHelp_MouseLeftButtonDown);
             grid_MyAccount.Children.Add(img_CloseMyAccunt);
 
@@ -434,12 +438,12 @@ namespace Organizer
             grid_BackUp = new Grid();
             root.Children.Add(grid_BackUp);
 
-            checkBox_FLICKR = new CheckBox();
+            checkBox_FLICKR = new CheckBox { Content = "Back up to Flickr" };
             checkBox_FLICKR.Checked += new RoutedEventHandler(checkBox_FLICKR_Checked);
             checkBox_FLICKR.Unchecked += new RoutedEventHandler(checkBox_FLICKR_Unchecked);
             grid_BackUp.Children.Add(checkBox_FLICKR);
 
-            checkBox_SMUGMUG = new CheckBox();
+            checkBox_SMUGMUG = new CheckBox { Content = "Back up to SmugMug" };
             checkBox_SMUGMUG.Checked += new RoutedEventHandler(checkBox_SMUGMUG_Checked);
             checkBox_SMUGMUG.Unchecked += new RoutedEventHandler(checkBox_SMUGMUG_Unchecked);
             grid_BackUp.Children.Add(checkBox_SMUGMUG);
@@ -476,7 +480,7 @@ namespace Organizer
             txb_loginPwd.KeyDown += new KeyEventHandler(txb_loginPwd_KeyDown);
             grid_MAINlogin.Children.Add(txb_loginPwd);
 
-            img_Login = new Image();
+            img_Login = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/login-button.png")), Width = 32, Height = 32 };
             img_Login.MouseLeftButtonDown += new MouseButtonEventHandler(img_Login_MouseLeftButtonDown);
             grid_MAINlogin.Children.Add(img_Login);
 
@@ -501,7 +505,7 @@ namespace Organizer
             txb_registerConfPwd.KeyDown += new KeyEventHandler(txb_registerConfPwd_KeyDown);
             grid_MAINlogin.Children.Add(txb_registerConfPwd);
 
-            img_Register = new Image();
+            img_Register = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/register-button.png")), Width = 32, Height = 32 };
             img_Register.MouseLeftButtonDown += new MouseButtonEventHandler(img_Register_MouseLeftButtonDown);
             grid_MAINlogin.Children.Add(img_Register);
 
@@ -514,7 +518,7 @@ namespace Organizer
             grid_Help = new Grid();
             root.Children.Add(grid_Help);
 
-            img_CloseHelp = new Image();
+            img_CloseHelp = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/close-icon.png")), Width = 16, Height = 16 };
             img_CloseHelp.MouseLeftButtonDown += new MouseButtonEventHandler(img_CloseHelp_MouseLeftButtonDown);
             grid_Help.Children.Add(img_CloseHelp);
 
@@ -525,18 +529,18 @@ namespace Organizer
             grid_ConnectSource = new Grid();
             grid_DashboardItems.Children.Add(grid_ConnectSource);
 
-            btn_ChooseFolderMain_Source = new Image();
+            btn_ChooseFolderMain_Source = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/add-folder-button.png")), Width = 32, Height = 32 };
             btn_ChooseFolderMain_Source.MouseLeftButtonDown += new MouseButtonEventHandler(btn_ChooseFolderMain_Source_MouseLeftButtonDown);
             grid_ConnectSource.Children.Add(btn_ChooseFolderMain_Source);
 
-            btn_ChooseAccountMain_Source = new Image();
+            btn_ChooseAccountMain_Source = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/add-account-button.png")), Width = 32, Height = 32 };
             btn_ChooseAccountMain_Source.MouseLeftButtonDown += new MouseButtonEventHandler(btn_ChooseAccountMain_Source_MouseLeftButtonDown);
             grid_ConnectSource.Children.Add(btn_ChooseAccountMain_Source);
 
             scroll_AddedFolderAndAccountCollection = new ScrollViewer();
             grid_ConnectSource.Children.Add(scroll_AddedFolderAndAccountCollection);
 
-            btn_ChooseDestinationFolder = new Image();
+            btn_ChooseDestinationFolder = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/choose-destination-button.png")), Width = 32, Height = 32 };
             btn_ChooseDestinationFolder.MouseLeftButtonDown += new MouseButtonEventHandler(btn_ChooseDestinationFolder_MouseLeftButtonDown);
             grid_DashboardItems.Children.Add(btn_ChooseDestinationFolder);
 
@@ -550,7 +554,7 @@ namespace Organizer
             lbl_statusDestination = new Label();
             grid_DashboardItems.Children.Add(lbl_statusDestination);
 
-            img_removeDestinationFolder = new Image();
+            img_removeDestinationFolder = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/remove-icon.png")), Width = 16, Height = 16 };
             img_removeDestinationFolder.MouseLeftButtonDown += new MouseButtonEventHandler(img_removeDestinationFolder_MouseLeftButtonDown);
             grid_DashboardItems.Children.Add(img_removeDestinationFolder);
 
@@ -567,7 +571,7 @@ namespace Organizer
             lbl_exhaustedText.Inlines.Add(HyperLink_GoPremium_grid);
             grid_showQuotaExpireInfo.Children.Add(lbl_exhaustedText);
 
-            btn_StartOrganize = new Image();
+            btn_StartOrganize = new Image { Width = 48, Height = 48 };
             btn_StartOrganize.MouseLeftButtonDown += new MouseButtonEventHandler(btn_StartOrganize_MouseLeftButtonDown);
             grid_DashboardItems.Children.Add(btn_StartOrganize);
 
@@ -587,7 +591,7 @@ namespace Organizer
             grid_TopMenu = new Grid();
             root.Children.Add(grid_TopMenu);
 
-            img_MainLogo = new Image();
+            img_MainLogo = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/logo.png")), Width = 32, Height = 32 };
             img_MainLogo.MouseLeftButtonDown += new MouseButtonEventHandler(img_MainLogo_MouseLeftButtonDown);
             grid_TopMenu.Children.Add(img_MainLogo);
 
@@ -625,37 +629,86 @@ namespace Organizer
             grid_SettingsMain = new Grid();
             grid_Settings.Children.Add(grid_SettingsMain);
 
-            btn_saveSettings = new Image();
+            btn_saveSettings = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/save-button.png")), Width = 32, Height = 32 };
             btn_saveSettings.MouseLeftButtonDown += new MouseButtonEventHandler(btn_saveSettings_MouseLeftButtonDown);
             grid_SettingsMain.Children.Add(btn_saveSettings);
 
-            rdo_duplicate_move = new RadioButton { GroupName = "DuplicateFiles" };
+            rdo_duplicate_move = new RadioButton { GroupName = "DuplicateFiles", Content = "Move duplicates to a Duplicates folder" };
             rdo_duplicate_move.Checked += new RoutedEventHandler(rdo_duplicate_move_Checked);
             grid_SettingsMain.Children.Add(rdo_duplicate_move);
 
-            rdo_duplicate_movenot = new RadioButton { GroupName = "DuplicateFiles" };
+            rdo_duplicate_movenot = new RadioButton { GroupName = "DuplicateFiles", Content = "Leave duplicates where they are" };
             rdo_duplicate_movenot.Checked += new RoutedEventHandler(rdo_duplicate_movenot_Checked);
             grid_SettingsMain.Children.Add(rdo_duplicate_movenot);
 
-            rdo_handleWODate_move = new RadioButton { GroupName = "UndatedFiles" };
+            rdo_handleWODate_move = new RadioButton { GroupName = "UndatedFiles", Content = "Move photos without a date to a Without Date folder" };
             rdo_handleWODate_move.Checked += new RoutedEventHandler(rdo_handleWODate_move_Checked);
             grid_SettingsMain.Children.Add(rdo_handleWODate_move);
 
-            rdo_handleWODate_movenot = new RadioButton { GroupName = "UndatedFiles" };
+            rdo_handleWODate_movenot = new RadioButton { GroupName = "UndatedFiles", Content = "Leave photos without a date where they are" };
             rdo_handleWODate_movenot.Checked += new RoutedEventHandler(rdo_handleWODate_movenot_Checked);
             grid_SettingsMain.Children.Add(rdo_handleWODate_movenot);
 
-            rdo_defaultFormat = new RadioButton { GroupName = "FolderFormat" };
+            rdo_defaultFormat = new RadioButton { GroupName = "FolderFormat", Content = "Year folders, then month folders (2024\\Mar 2024)" };
             rdo_defaultFormat.Checked += new RoutedEventHandler(rdo_defaultFormat_Checked);
             grid_SettingsMain.Children.Add(rdo_defaultFormat);
 
-            rdo_defaultFormatNot = new RadioButton { GroupName = "FolderFormat" };
+            rdo_defaultFormatNot = new RadioButton { GroupName = "FolderFormat", Content = "Month folders (Mar 2024)" };
             rdo_defaultFormatNot.Checked += new RoutedEventHandler(rdo_defaultFormatNot_Checked);
             grid_SettingsMain.Children.Add(rdo_defaultFormatNot);
 
-            rdo_formatInNumbers = new RadioButton { GroupName = "NumberFormat" };
+            rdo_formatInNumbers = new RadioButton { GroupName = "FolderFormat", Content = "Month folders in numbers (03 2024)" };
             rdo_formatInNumbers.Checked += new RoutedEventHandler(rdo_defaultFormatNot_Checked);
             grid_SettingsMain.Children.Add(rdo_formatInNumbers);
+
+            // layout
+            root.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            root.RowDefinitions.Add(new RowDefinition());
+            root.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            root.ColumnDefinitions.Add(new ColumnDefinition());
+            foreach (UIElement page in root.Children)
+            {
+                Grid.SetRow(page, 1);
+                Grid.SetColumn(page, 1);
+            }
+            Grid.SetRow(grid_TopMenu, 0);
+            Grid.SetColumn(grid_TopMenu, 0);
+            Grid.SetColumnSpan(grid_TopMenu, 2);
+            Grid.SetColumn(grid_DashboardAndPhotos, 0);
+
+            OneCellPerChild(grid_TopMenu, true, null);
+            OneCellPerChild(grid_DashboardAndPhotos, false, grid_PhotosItems);
+            OneCellPerChild(grid_DisplayPhotos, false, scrlViewerPhoto);
+            OneCellPerChild(grid_AllPhotosHome, false, null);
+            OneCellPerChild(grid_MyAccount, false, null);
+            OneCellPerChild(grid_BackUp, false, group_statusHeader);
+            OneCellPerChild(grid_MAINlogin, false, null);
+            OneCellPerChild(grid_DashboardItems, false, grid_ConnectSource);
+            OneCellPerChild(grid_ConnectSource, false, scroll_AddedFolderAndAccountCollection);
+            OneCellPerChild(grid_SettingsMain, false, null);
+        }
+
+        /// <summary>
+        /// Gives each child of the grid its own Auto row, or its own Auto column when sideBySide,
+        /// in the order they were added, so none covers another. The child that scrolls gets the
+        /// rest of the space.
+        /// </summary>
+        private static void OneCellPerChild(Grid grid, bool sideBySide, UIElement scrolling)
+        {
+            for (int i = 0; i < grid.Children.Count; i++)
+            {
+                GridLength size = grid.Children[i] == scrolling ? new GridLength(1, GridUnitType.Star) : GridLength.Auto;
+                if (sideBySide)
+                {
+                    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = size });
+                    Grid.SetColumn(grid.Children[i], i);
+                }
+                else
+                {
+                    grid.RowDefinitions.Add(new RowDefinition { Height = size });
+                    Grid.SetRow(grid.Children[i], i);
+                }
+            }
         }
 
         #endregion
