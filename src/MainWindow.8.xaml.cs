@@ -316,8 +316,11 @@ namespace Organizer
                 int countOrgFiles = StatsConst.CurrentPhotoOrganizedCountInMainDB();
                 pbmSqliteHelper.insertDeleteUpdateQuery("update orgCountTable set count=@count where loginEmail=@email", new SQLiteParameter("@count", countOrgFiles), new SQLiteParameter("@email", StatsConst.Organizer_UserEmail));
                 getAndShowTotalCount();
+                GetAllPhotosCountOfDestinationFolder();
 
-                if (!bgw_loadAllphotosHomeAtStart.IsBusy) bgw_loadAllphotosHomeAtStart.RunWorkerAsync();
+                // The Photos page, when it shows, is loaded again as its tab loads it, headers and
+                // side panels together; otherwise the tab loads the new photos when it opens.
+                if (grid_AllPhotosHome.Visibility == Visibility.Visible) img_PhotoMenu_MouseLeftButtonDown(this, null);
                 StartFuncForUploadThings();
             }
             catch (Exception ex)

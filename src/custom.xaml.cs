@@ -91,9 +91,10 @@ namespace Organizer
                 }
 
                 mainFrm.insertCustomFoldesIntoDb(name, cities, startDate, endDate, photoCount);
-                mainFrm.photosHome_getCustomFolders();
-                mainFrm.OpenCustom_SideMenu();
-                mainFrm.load_AllPhotosControls_afterClick_DatePlace("By Custom", "open");
+                // The refresh runs off the UI thread, as the loaders run it: these methods take a
+                // lock and then wait for the UI thread, which a worker holding that lock may be doing.
+                System.Threading.ThreadPool.QueueUserWorkItem(o => mainFrm.photosHome_getCustomFolders());
+                mainFrm.ShowControl_photoMenu_Test("By Custom", "open");
                 this.Close();
             }
             catch (Exception ex)

@@ -61,7 +61,7 @@ namespace Organizer
                 bgw_getPhotosOnSelection.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgw_getPhotosOnSelection_RunWorkerCompleted);
 
                 mainFrm = mainLoc;
-                nm = yearName + " " + monthName;
+                nm = monthName.ToUpper() == "WITHOUT DATE" ? monthName : yearName + " " + monthName;
                 given_month = monthName;
                 given_year = yearName;
                 selectedView = viewType;
@@ -78,7 +78,7 @@ namespace Organizer
         {
             try
             {
-                int photoCount = getPhotosCount_byDate(given_month, given_year);
+                int photoCount = given_month.ToUpper() == "WITHOUT DATE" ? getPhotosCount_byWODate() : getPhotosCount_byDate(given_month, given_year);
 
                 // DoWork runs on a pool thread, so the labels can only be set through the
                 // control's Dispatcher.
