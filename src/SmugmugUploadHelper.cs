@@ -90,30 +90,40 @@ namespace Organizer
             return normalizedUrl + "?" + normalizedRequestParameters + "&oauth_signature=" + oAuth.UrlEncode(signature);
         }
 
+        private static readonly object uploadLock = new object();
+
         /// <summary>
-        /// Uploads the file into the album and records it in uploadStatus. Returns the new image's id,
-        /// or "" when anything fails.
+        /// Uploads the file into the album and records it in uploadStatus, unless uploadStatus already
+        /// holds it for the upload account. The check, the upload and the record are one step under a
+        /// lock, so backup panels working on the same folder at once upload each photo once. Returns
+        /// the new image's id, or "" when the file was already recorded or anything fails.
         /// </summary>
         public static string SmugmugUpload(string filePath, string albumId, string albumName)
         {
-            try
+            lock (uploadLock)
             {
-                string url = signedUrl(StatsConst.SmugmugUploadUrl + "?AlbumID=" + Uri.EscapeDataString(albumId) + "&FileName=" + Uri.EscapeDataString(Path.GetFileName(filePath)),
-                    StatsConst.RespToken_Smg_upload, StatsConst.RespSecret_Smg_upload, "POST");
-                JObject reply;
-                using (WebClient client = new WebClient())
-                    reply = JObject.Parse(Encoding.UTF8.GetString(client.UploadData(url, "POST", File.ReadAllBytes(filePath))));
-                if ((string)reply["stat"] != "ok")
+                try
+                {
+                    if (pbmSqliteHelper.scalarQuery("select filePath from uploadStatus where filePath=@filePath and userId=@userId",
+                        new SQLiteParameter("@filePath", filePath), new SQLiteParameter("@userId", StatsConst.Smugmug_User_ID_upload)) != null)
+                        return "";
+                    string url = signedUrl(StatsConst.SmugmugUploadUrl + "?AlbumID=" + Uri.EscapeDataString(albumId) + "&FileName=" + Uri.EscapeDataString(Path.GetFileName(filePath)),
+                        StatsConst.RespToken_Smg_upload, StatsConst.RespSecret_Smg_upload, "POST");
+                    JObject reply;
+                    using (WebClient client = new WebClient())
+                        reply = JObject.Parse(Encoding.UTF8.GetString(client.UploadData(url, "POST", File.ReadAllBytes(filePath))));
+                    if ((string)reply["stat"] != "ok")
+                        return "";
+                    string imageId = (string)reply["Image"]["id"];
+                    pbmSqliteHelper.insertDeleteUpdateQuery("INSERT INTO uploadStatus (filePath, userId, uploaded, photoId, photosetId, uploadedInFolder, appUserEmail) VALUES (@filePath, @userId, 1, @photoId, @photosetId, @folder, @email)",
+                        new SQLiteParameter("@filePath", filePath), new SQLiteParameter("@userId", StatsConst.Smugmug_User_ID_upload), new SQLiteParameter("@photoId", imageId),
+                        new SQLiteParameter("@photosetId", albumId), new SQLiteParameter("@folder", albumName), new SQLiteParameter("@email", StatsConst.Organizer_UserEmail));
+                    return imageId;
+                }
+                catch (Exception ex)
+                {
                     return "";
-                string imageId = (string)reply["Image"]["id"];
-                pbmSqliteHelper.insertDeleteUpdateQuery("INSERT INTO uploadStatus (filePath, userId, uploaded, photoId, photosetId, uploadedInFolder, appUserEmail) VALUES (@filePath, @userId, 1, @photoId, @photosetId, @folder, @email)",
-                    new SQLiteParameter("@filePath", filePath), new SQLiteParameter("@userId", StatsConst.Smugmug_User_ID_upload), new SQLiteParameter("@photoId", imageId),
-                    new SQLiteParameter("@photosetId", albumId), new SQLiteParameter("@folder", albumName), new SQLiteParameter("@email", StatsConst.Organizer_UserEmail));
-                return imageId;
-            }
-            catch (Exception ex)
-            {
-                return "";
+                }
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using FlickrNet;
 using Xunit;
 
@@ -61,6 +62,27 @@ namespace Organizer.Tests
             flickrUploaderHelper.loadFlickrAlbum();
             Assert.Equal(album.PhotosetId, StatsConst.dictAlbum_Flickr["Holiday"]);
             Assert.Equal("", flickrUploaderHelper.uploadFLICKRPhoto("Holiday", Path.Combine(folder, "gone.jpg"), false));
+        }
+
+        [Fact]
+        public async Task TwoPanelSetsAtOnceUploadEachPhotoOnce()
+        {
+            string folder = Path.Combine(dir, "Holiday");
+            Directory.CreateDirectory(folder);
+            for (int i = 0; i < 20; i++)
+                File.Copy("Data/dated.jpg", Path.Combine(folder, i + ".jpg"));
+
+            // Two panel sets' workers on the same folder at once, each handing every photo to the helper (their check-then-upload at its worst).
+            Action panel = () =>
+            {
+                flickrUploaderHelper.loadFlickrAlbum();
+                foreach (string f in Directory.GetFiles(folder))
+                    flickrUploaderHelper.uploadFLICKRPhoto("Holiday", f, !StatsConst.dictAlbum_Flickr.ContainsKey("Holiday"));
+            };
+            await Task.WhenAll(Task.Run(panel), Task.Run(panel));
+
+            Assert.Equal(20, Directory.GetFiles(Flickr.ServiceFolder, "*.jpg", SearchOption.AllDirectories).Length);
+            Assert.Equal(20L, pbmSqliteHelper.scalarQuery("select count(*) from uploadStatus"));
         }
 
         [Fact]

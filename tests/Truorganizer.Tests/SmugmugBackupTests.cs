@@ -74,8 +74,10 @@ namespace Organizer.Tests
             Assert.Equal(new object[] { photo, "42", 1L, imageId, (string)album["id"], "Tom's trip", "me@example.com" },
                 new[] { "filePath", "userId", "uploaded", "photoId", "photosetId", "uploadedInFolder", "appUserEmail" }.Select(c => row[c]));
 
-            // An album that is not there: nothing is uploaded or recorded.
-            Assert.Equal("", SmugmugUploadHelper.SmugmugUpload(photo, "999", "Tom's trip"));
+            // The photo again, as a second panel would: not uploaded. An album that is not there: nothing is uploaded or recorded.
+            Assert.Equal("", SmugmugUploadHelper.SmugmugUpload(photo, (string)album["id"], "Tom's trip"));
+            File.Copy("Data/nodate.jpg", Path.Combine(dir, "b.jpg"));
+            Assert.Equal("", SmugmugUploadHelper.SmugmugUpload(Path.Combine(dir, "b.jpg"), "999", "Tom's trip"));
             Assert.Single(pbmSqliteHelper.readerQuery("select * from uploadStatus").Rows.Cast<DataRow>());
         }
 
