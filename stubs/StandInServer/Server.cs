@@ -1,7 +1,8 @@
 // Stands in for the program's own servers: the account service (sign-in, plan, free quota, the
 // uploader_account_details rows, log and nurture lines) that StatsConst calls, the update server's version
 // file, and the upgrade and password-reset pages. SmugMug.Handle answers the SmugMug API first.
-// Data: <dataDir>/account.json (users, plan, quota, rows, version); log.txt and nurture.txt get appended lines.
+// Data: <dataDir>/account.json (users, quota, rows, version); log.txt and nurture.txt get appended lines.
+// Every user is on the free plan; only a test's in-process SetPlan changes that, in memory.
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -15,6 +16,7 @@ namespace StandInServer
         readonly string dataDir, dataFile;
         readonly object gate = new object();
         JsonObject data;
+        readonly Dictionary<string, string> plans = new Dictionary<string, string>();
 
         public Server(int port, string dataDir)
         {
@@ -32,10 +34,10 @@ namespace StandInServer
             new Thread(Loop) { IsBackground = true }.Start();
         }
 
-        /// <summary>Test-only: sets a user's plan ("free" or "paid"). No request reaches this.</summary>
+        /// <summary>Test-only: sets a user's plan ("free" or "paid") until the server stops; never saved. No request reaches this.</summary>
         public void SetPlan(string email, string plan)
         {
-            lock (gate) { User(email)["plan"] = plan; Save(); }
+            lock (gate) plans[email] = plan;
         }
 
         public void Dispose() { listener.Close(); }
@@ -72,7 +74,7 @@ namespace StandInServer
 
         JsonObject Account(string action, JsonObject req)
         {
-            string email = ((string)req["email"] ?? "").Trim().ToLowerInvariant(), password = (string)req["password"] ?? "";
+            string email = (string)req["email"] ?? "", password = (string)req["password"] ?? "";
             JsonObject user = email == "" ? null : User(email);
             switch (action)
             {
@@ -88,7 +90,7 @@ namespace StandInServer
                     return Success(UserId(user));
                 case "plan":
                     if (user == null) return Error("Unknown user.");
-                    return Success(new JsonObject { ["plan"] = (string)user["plan"] });
+                    return Success(new JsonObject { ["plan"] = plans.GetValueOrDefault(email, "free") });
                 case "quota":
                     return Success(new JsonObject { ["free_quota"] = (int)data["free_quota"] });
                 case "table":
@@ -128,7 +130,8 @@ namespace StandInServer
                 foreach (var v in values)
                 {
                     if (v.Key == "user_id" || !row.ContainsKey(v.Key)) return Error("Column " + v.Key + " cannot be set.");
-                    row[v.Key] = v.Value?.DeepClone();
+                    // the count only rises: a lower report (as after the local database is deleted) leaves it
+                    row[v.Key] = v.Key == "organizer_pic_count_windows" ? Math.Max((int)row[v.Key], (int)v.Value) : v.Value?.DeepClone();
                 }
                 Save();
                 return new JsonObject { ["status"] = "success", ["data"] = new JsonArray() };
@@ -136,12 +139,12 @@ namespace StandInServer
             return Error("Unknown table action.");
         }
 
-        JsonObject User(string email) { return data["users"][email.Trim().ToLowerInvariant()] as JsonObject; }
+        JsonObject User(string email) { return data["users"][email] as JsonObject; }
 
         JsonObject AddUser(string email, string password)
         {
             string salt = Convert.ToHexString(RandomNumberGenerator.GetBytes(8)), id = Guid.NewGuid().ToString("N");
-            var user = new JsonObject { ["user_id"] = id, ["salt"] = salt, ["password_hash"] = Hash(salt, password), ["plan"] = "free" };
+            var user = new JsonObject { ["user_id"] = id, ["salt"] = salt, ["password_hash"] = Hash(salt, password) };
             data["users"][email] = user;
             data["uploader_account_details"].AsArray().Add(new JsonObject { ["user_id"] = id, ["organizer_pic_count_windows"] = 0 });
             Save();

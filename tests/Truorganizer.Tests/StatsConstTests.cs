@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Organizer.Tests
@@ -39,7 +40,7 @@ namespace Organizer.Tests
         }
 
         [Fact]
-        public void RegisterThenLogIn_WrongPasswordAndSecondRegistrationRefused()
+        public void RegisterThenLogIn_WrongPasswordOtherSpellingAndSecondRegistrationRefused()
         {
             string message;
             Assert.True(StatsConst.registerUser("ann@example.com", "secret", out message));
@@ -47,7 +48,9 @@ namespace Organizer.Tests
 
             Assert.False(StatsConst.loginUser("ann@example.com", "wrong", out message));
             Assert.Contains("Wrong email or password", message);
-            Assert.False(StatsConst.registerUser("Ann@Example.com", "other", out message));
+            // the program keeps its counts per spelling, so another spelling is another account
+            Assert.False(StatsConst.loginUser("ANN@EXAMPLE.COM", "secret", out message));
+            Assert.False(StatsConst.registerUser("ann@example.com", "other", out message));
             Assert.Contains("already registered", message);
         }
 
@@ -70,6 +73,15 @@ namespace Organizer.Tests
             server.SetPlan("ann@example.com", "paid");
             Assert.Equal("PAID", StatsConst.getUserPaidOrFree("ann@example.com"));
             Assert.Equal(7, StatsConst.getFreeUserQuotaForOrganize());
+
+            // neither SetPlan nor an edited data file makes a user paid for the next server
+            server.Dispose();
+            string file = Path.Combine(dir, "account.json");
+            JObject data = JObject.Parse(File.ReadAllText(file));
+            data["users"]["ann@example.com"]["plan"] = "paid";
+            File.WriteAllText(file, data.ToString());
+            using (new StandInServer.Server(new Uri(StatsConst.AccountServerUrl).Port, dir))
+                Assert.Equal("FREE", StatsConst.getUserPaidOrFree("ann@example.com"));
         }
 
         [Fact]
@@ -79,14 +91,22 @@ namespace Organizer.Tests
             StatsConst.verifyUserAndFix("ann@example.com", "Truorganizer", "Windows", "Free", "secret");
             pbmSqliteHelper.insertDeleteUpdateQuery("INSERT INTO LatLongDetails (FileName, appUserEmail, Organized) VALUES ('a.jpg', 'ann@example.com', 1), ('b.jpg', 'ann@example.com', 1), ('c.jpg', 'ann@example.com', 0), ('d.jpg', 'bob@example.com', 1)");
 
-            StatsConst.getFlickrSmugmugOrganizerCount();
-
             // read back as MainWindow.checkIfFreeQuotaExceeds does
-            string data = JsonConvert.SerializeObject(new { user_id = StatsConst.user_id_pbmTUser }, Formatting.Indented);
-            string response = StatsConst.httpResponseFun("select", "0", "uploader_account_details", data, "{\"organizer_pic_count_windows\": \"\"}");
-            string result = response.Replace("{\"status\":\"success\",\"data\":", string.Empty);
-            DataTable dt = JsonConvert.DeserializeObject<DataTable>(result.Remove(result.Length - 1, 1));
-            Assert.Equal(2, Convert.ToInt32(dt.Rows[0]["organizer_pic_count_windows"].ToString()));
+            Func<int> serverCount = () =>
+            {
+                string data = JsonConvert.SerializeObject(new { user_id = StatsConst.user_id_pbmTUser }, Formatting.Indented);
+                string response = StatsConst.httpResponseFun("select", "0", "uploader_account_details", data, "{\"organizer_pic_count_windows\": \"\"}");
+                string result = response.Replace("{\"status\":\"success\",\"data\":", string.Empty);
+                DataTable dt = JsonConvert.DeserializeObject<DataTable>(result.Remove(result.Length - 1, 1));
+                return Convert.ToInt32(dt.Rows[0]["organizer_pic_count_windows"].ToString());
+            };
+            StatsConst.getFlickrSmugmugOrganizerCount();
+            Assert.Equal(2, serverCount());
+
+            // a lower count, as after the local database is deleted, leaves the server's
+            pbmSqliteHelper.insertDeleteUpdateQuery("DELETE FROM LatLongDetails");
+            StatsConst.getFlickrSmugmugOrganizerCount();
+            Assert.Equal(2, serverCount());
         }
 
         [Fact]
