@@ -11,6 +11,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -492,6 +494,7 @@ namespace Organizer
                             {
                                 WebClient client = new WebClient();
                                 client.DownloadFile(StatsConst.UpdateServerUrl + "setupfiles/update/windows/downloadDll.exe", Path.GetTempPath() + "downloadDll.exe");
+                                if (!isSignedByThisPublisher(Path.GetTempPath() + "downloadDll.exe")) throw new InvalidOperationException("The update is not signed by Tru's publisher.");
                                 if (GetOSName() == "Windows Vista")
                                 {
                                     ProcessStartInfo startInfo = new ProcessStartInfo();
@@ -567,6 +570,7 @@ namespace Organizer
                             {
                                 WebClient client = new WebClient();
                                 client.DownloadFile(StatsConst.UpdateServerUrl + "setupfiles/update/windows/downloadDll.exe", Path.GetTempPath() + "downloadDll.exe");
+                                if (!isSignedByThisPublisher(Path.GetTempPath() + "downloadDll.exe")) throw new InvalidOperationException("The update is not signed by Tru's publisher.");
                                 if (GetOSName() == "Windows Vista")
                                 {
                                     ProcessStartInfo startInfo = new ProcessStartInfo();
@@ -646,6 +650,40 @@ namespace Organizer
                     }
             }
             return osName;
+        }
+
+        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid action, ref WINTRUST_DATA data);
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WINTRUST_FILE_INFO { public int cbStruct; public string pcwszFilePath; public IntPtr hFile; public IntPtr pgKnownSubject; }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WINTRUST_DATA
+        {
+            public int cbStruct; public IntPtr pPolicyCallbackData, pSIPClientData; public int dwUIChoice, fdwRevocationChecks, dwUnionChoice;
+            public IntPtr pFile; public int dwStateAction; public IntPtr hWVTStateData, pwszURLReference; public int dwProvFlags, dwUIContext; public IntPtr pSignatureSettings;
+        }
+
+        /// <summary>
+        /// True when the file's Authenticode signature is valid (WinVerifyTrust) and its signer is the
+        /// one that signed this program, so a downloaded update runs only when it comes from Tru's publisher.
+        /// </summary>
+        private static bool isSignedByThisPublisher(string path)
+        {
+            WINTRUST_FILE_INFO file = new WINTRUST_FILE_INFO { cbStruct = Marshal.SizeOf(typeof(WINTRUST_FILE_INFO)), pcwszFilePath = path };
+            IntPtr pFile = Marshal.AllocHGlobal(file.cbStruct);
+            int result;
+            try
+            {
+                Marshal.StructureToPtr(file, pFile, false);
+                // WTD_UI_NONE, WTD_CHOICE_FILE; WINTRUST_ACTION_GENERIC_VERIFY_V2.
+                WINTRUST_DATA data = new WINTRUST_DATA { cbStruct = Marshal.SizeOf(typeof(WINTRUST_DATA)), dwUIChoice = 2, dwUnionChoice = 1, pFile = pFile };
+                result = WinVerifyTrust(IntPtr.Zero, new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE"), ref data);
+                Marshal.DestroyStructure(pFile, typeof(WINTRUST_FILE_INFO));
+            }
+            finally { Marshal.FreeHGlobal(pFile); }
+            return result == 0 && X509Certificate.CreateFromSignedFile(path).Equals(X509Certificate.CreateFromSignedFile(System.Reflection.Assembly.GetEntryAssembly().Location));
         }
         private void bgw_forCheckUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {

@@ -193,10 +193,10 @@ namespace Organizer
                 this.Dispatcher.Invoke((Action)(() =>
                     {
                         /// gives the count -  (totalPhotoSelected - duplicateCount)
-                        lbl_ShowTotalPhotosCount.Content = count.ToString("0,0", CultureInfo.InvariantCulture);
+                        lbl_ShowTotalPhotosCount.Content = count.ToString("#,0", CultureInfo.InvariantCulture);
 
                         /// gives the count -  (totalPhotoSelected - duplicateCount) + previously inserted count
-                        lbl_PhotosCount.Content = "(" + count.ToString("0,0", CultureInfo.InvariantCulture) + ")";                      
+                        lbl_PhotosCount.Content = "(" + count.ToString("#,0", CultureInfo.InvariantCulture) + ")";                      
                         
                     }));
             }
@@ -221,10 +221,9 @@ namespace Organizer
                     int dbValue = getTotalPhotoCount();
                     this.Dispatcher.Invoke((Action)(() =>
                     {
-                        // The "0,0" format pads to at least two digits and groups thousands with
-                        // the invariant culture. For example 7 shows as "07" and 12345 shows as
-                        // "12,345".
-                        lbl_totalOrganizedToShowInApp.Content = "Total photos organized so far: " + dbValue.ToString("0,0", CultureInfo.InvariantCulture);
+                        // The "#,0" format groups thousands with the invariant culture. For
+                        // example 7 shows as "7" and 12345 shows as "12,345".
+                        lbl_totalOrganizedToShowInApp.Content = "Total photos organized so far: " + dbValue.ToString("#,0", CultureInfo.InvariantCulture);
                     }));
                 
 
@@ -964,6 +963,9 @@ namespace Organizer
 
                     }
                 }
+                // The menu goes where the photos side menu goes, in its column.
+                scroll_PhotosControls.Content = sp1;
+                grid_DashboardAndPhotos.Visibility = grid_PhotosItems.Visibility = Visibility.Visible;
             }
             catch (Exception)
             {
@@ -978,8 +980,8 @@ namespace Organizer
         /// <param name="e"></param>
         private void img_DedupeMenu_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The other grids are collapsed first, so only the dedupe display grid is visible
-            // afterwards.
+            // The other grids are collapsed first, so only the dedupe display grid and the side
+            // menu that load_DedupeControls fills are visible afterwards.
             AllGridCoolapsed();
             grid_DisplayPhotos.Visibility = Visibility.Visible;
 

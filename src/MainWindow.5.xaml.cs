@@ -25,11 +25,6 @@ namespace Organizer
 
             try
             {
-                // The message appears before anything is stored, and the catch below swallows
-                // every exception, so the user sees "Settings saved." even when the insert or
-                // reload fails.
-                MessageBox.Show("Settings saved.");
-
                 // RunWorkerAsync throws while the worker is still running, so this log entry is
                 // dropped if an earlier one has not finished.
                 if (!bgw_putIntoLogEntries.IsBusy)
@@ -100,16 +95,20 @@ namespace Organizer
                 }
 
                 // The StatsConst fields above already hold the new values before this write. If
-                // the write throws, the app keeps running with settings that were never stored.
+                // the write throws, the catch reloads the stored settings and tells the user.
                 insertSettingsBySave(StatsConst.Organizer_UserEmail, duplicateFileMove, duplicateFileNotMove, dateFileToOrganize, dateFormat, numberFormat);
                 // Reloading straight after the save makes the controls show what was actually
                 // stored for this email.
                 loadSettings(StatsConst.Organizer_UserEmail);
+                MessageBox.Show("Settings saved.");
 
                 closeHelpWindow();
             }
             catch (Exception ex)
-            { }
+            {
+                loadSettings(StatsConst.Organizer_UserEmail);
+                MessageBox.Show("Settings could not be saved: " + ex.Message);
+            }
         }
 
         /// <summary>

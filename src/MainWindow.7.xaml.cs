@@ -2,6 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Data.SQLite;
 using System.Diagnostics;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -51,9 +53,20 @@ namespace Organizer
         private void keepSignedIn(string email, string pwd)
         {
             pbmSqliteHelper.insertDeleteUpdateQuery("DELETE FROM userInfo");
-            pbmSqliteHelper.insertDeleteUpdateQuery("INSERT INTO userInfo (loginEmail, password) VALUES (@email, @password)", new SQLiteParameter("@email", email), new SQLiteParameter("@password", pwd));
+            pbmSqliteHelper.insertDeleteUpdateQuery("INSERT INTO userInfo (loginEmail, password) VALUES (@email, @password)", new SQLiteParameter("@email", email), new SQLiteParameter("@password", protectPassword(pwd)));
             intervalTimer_upload.Start();
             CheckLoginStateInCurrentMachine();
+        }
+
+        /// <summary>The stored password is encrypted for this Windows user (DPAPI), so the database never holds it in plain text.</summary>
+        private static string protectPassword(string pwd)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(pwd), null, DataProtectionScope.CurrentUser));
+        }
+
+        private static string unprotectPassword(string stored)
+        {
+            return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(stored), null, DataProtectionScope.CurrentUser));
         }
 
         private void bgw_register_DoWork(object sender, DoWorkEventArgs e)

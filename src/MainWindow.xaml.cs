@@ -258,7 +258,7 @@ namespace Organizer
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    lbl_TotalBackedUp.Content = totalFilesBackedUp.ToString("0,0", CultureInfo.InvariantCulture) + " photos backed up.";
+                    lbl_TotalBackedUp.Content = totalFilesBackedUp.ToString("#,0", CultureInfo.InvariantCulture) + " photos backed up.";
                 }));
             }
             catch (Exception ex){if(StatsConst.showExceptionMessage)System.Windows.MessageBox.Show(ex.ToString());}
@@ -523,23 +523,20 @@ namespace Organizer
             catch (Exception) { }
         }
 
+        /// <summary>Errors go to the caller, which tells the user the settings were not saved.</summary>
         public void insertSettingsBySave(string login, int dupli, int unsupported, int handle, int folder, int formatInNumber)
         {
-            try
+            string sq_select = "select loginEmail from settings where loginEmail='" + EscapeSql(StatsConst.Organizer_UserEmail) + "'";
+
+            object o_Record = pbmSqliteHelper.scalarQuery(sq_select);
+
+            if (o_Record != null)
             {
-                string sq_select = "select loginEmail from settings where loginEmail='" + EscapeSql(StatsConst.Organizer_UserEmail) + "'";
+                string sq_update = "Update settings set moveDuplicates='" + dupli + "', handleWODateFiles='" + handle + "', " +
+                    "folderFormat='" + folder + "', folderNumberFormat='" + formatInNumber + "' where loginEmail='" + EscapeSql(StatsConst.Organizer_UserEmail) + "'";
 
-                object o_Record = pbmSqliteHelper.scalarQuery(sq_select);
-
-                if (o_Record != null)
-                {
-                    string sq_update = "Update settings set moveDuplicates='" + dupli + "', handleWODateFiles='" + handle + "', " +
-                        "folderFormat='" + folder + "', folderNumberFormat='" + formatInNumber + "' where loginEmail='" + EscapeSql(StatsConst.Organizer_UserEmail) + "'";
-
-                    pbmSqliteHelper.insertDeleteUpdateQuery(sq_update);
-                }
+                pbmSqliteHelper.insertDeleteUpdateQuery(sq_update);
             }
-            catch (Exception) { }
         }
 
         #endregion
@@ -557,9 +554,10 @@ namespace Organizer
 
                 if (tb_.Rows.Count > 0)
                 {
+                    string password = unprotectPassword(tb_.Rows[0]["password"].ToString());
                     this.Dispatcher.Invoke(new Action(() =>{
                         txb_loginEmail.Text = tb_.Rows[0]["loginEmail"].ToString();
-                        txb_loginPwd.Password = tb_.Rows[0]["password"].ToString();
+                        txb_loginPwd.Password = password;
                         lbl_SigningIn.Visibility = Visibility.Visible;
                     }));
 
@@ -598,7 +596,7 @@ namespace Organizer
                     #endregion
 
                     if (!bgw_putIntoLogEntries.IsBusy) { bgw_putIntoLogEntries.RunWorkerAsync(StatsConst.Organizer_UserEmail + " Starting App. " + DateTime.Now); }
-                    StatsConst.verifyUserAndFix(tb_.Rows[0]["loginEmail"].ToString(), "Truorganizer", "Windows", "Free", tb_.Rows[0]["password"].ToString());
+                    StatsConst.verifyUserAndFix(tb_.Rows[0]["loginEmail"].ToString(), "Truorganizer", "Windows", "Free", password);
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         StatsConst.userCurrentPlan = "free";

@@ -29,7 +29,7 @@ namespace Organizer
         {
             get
             {
-                // Loads on first read only; a null result is not stored, so each later read tries
+                // Loads on first read only; a load that throws sets IsFailed and is not tried
                 // again.
                 if (_thumbnail == null && !IsFailed)
                     _thumbnail = GetThumbnail();
@@ -55,7 +55,8 @@ namespace Organizer
             double rotation = 0;
 
 
-            // Any exception is swallowed, returning the image assigned before it or null.
+            // Any exception marks the photo failed, so later reads do not load it again, and
+            // returns the image assigned before it or null.
             try
             {
                 var frm = BitmapFrame.Create(new Uri(MediaUrl), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
@@ -120,7 +121,7 @@ namespace Organizer
             }
             catch (Exception)
             {
-
+                IsFailed = true;
             }
 
             return image;
