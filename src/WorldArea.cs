@@ -2,6 +2,7 @@ using FlickrNet;
 using System;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Data.SQLite;
 
 namespace Organizer
 {
@@ -252,6 +253,24 @@ namespace Organizer
         }
 
         /// <summary>
+        /// The months of the year that have photos between the two dates, of the city or, when
+        /// cityName is empty, of every place.
+        /// </summary>
+        public static DataTable getMonthsByYear_Custom(string cityName, int year, DateTime st_date, DateTime end_date)
+        {
+            DataTable MonthsFromDb = new DataTable();
+            try
+            {
+                string selectQuery = "SELECT DISTINCT strftime('%m',Img_Date) as month FROM LatLongDetails where strftime('%Y', Img_Date) = @year"
+                    + " and (@city = '' or City = @city) and Img_Date between date(@start) and date(@end) order by Img_Date";
+                MonthsFromDb = pbmSqliteHelper.readerQuery(selectQuery, new SQLiteParameter("@year", year.ToString()), new SQLiteParameter("@city", cityName),
+                    new SQLiteParameter("@start", st_date.ToString("yyyy-MM-dd")), new SQLiteParameter("@end", end_date.ToString("yyyy-MM-dd")));
+                return MonthsFromDb;
+            }
+            catch (Exception ex) { return MonthsFromDb; }
+        }
+
+        /// <summary>
         /// Builds a single city node labelled customViewName, with every month of that city. An
         /// empty selectedCity returns an empty collection.
         /// </summary>
@@ -323,7 +342,7 @@ namespace Organizer
                             worldArea.Name = YearsFromDb.Rows[j]["year"].ToString();
                             
                             DataTable MonthsFromDb = new DataTable();
-                            MonthsFromDb = getMonthsByYear(Convert.ToInt32(YearsFromDb.Rows[j]["year"]));
+                            MonthsFromDb = getMonthsByYear_Custom("", Convert.ToInt32(YearsFromDb.Rows[j]["year"]), startDate, endDate);
                             for (int i = 0; i < MonthsFromDb.Rows.Count; i++)
                             {
                                 try
@@ -354,7 +373,7 @@ namespace Organizer
                             try
                             {
                                 DataTable MonthsFromDb = new DataTable();
-                                MonthsFromDb = getDistinct_MonthsByCityByYears(selectedCity, Convert.ToInt32(YearsFromDb.Rows[j]["years"]));
+                                MonthsFromDb = getMonthsByYear_Custom(selectedCity, Convert.ToInt32(YearsFromDb.Rows[j]["years"]), startDate, endDate);
                                 for (int i = 0; i < MonthsFromDb.Rows.Count; i++)
                                 {
                                     try

@@ -167,7 +167,8 @@ namespace Organizer
         {
             try
             {
-                int photoCountByPlace = getPhotosCount_byPlace(given_city);
+                // The UNRESOLVED tile counts the rows with an empty City, the ones its click lists.
+                int photoCountByPlace = given_city.ToUpper() == "UNRESOLVED" ? GetCityNullFiles() : getPhotosCount_byPlace(given_city);
                 int countNow = 0;
                 // countNow stays 0 unless the view is "BY PLACE" or the city is "NOEXIF". In any
                 // other case 0 is what gets stored and compared below.
@@ -751,7 +752,7 @@ namespace Organizer
                 {
                     try
                     {
-                        string query = "Select FileName from LatLongDetails where City='";
+                        string query = "Select FileName from LatLongDetails where (City='";
 
                         StringBuilder str = new StringBuilder();
 
@@ -764,10 +765,11 @@ namespace Organizer
                                 query = query + EscapeSqlValue(city[i]) + "' or City='";
                             }
                             // Each city adds the 11-character text "' or City='"; cutting the last
-                            // 9 leaves "' ", which closes the last value and keeps a space. For
-                            // {"Pune","Goa"} the text ends "City='Pune' or City='Goa' ", so the
-                            // date clause can be appended starting with "and" and no extra space.
-                            query = query.Remove(query.Length - 9, 9);
+                            // 9 leaves "' ", which closes the last value and keeps a space, and the
+                            // parenthesis groups the cities. For {"Pune","Goa"} the text ends
+                            // "(City='Pune' or City='Goa' ) ", so the date clause appended with
+                            // "and" applies to every city.
+                            query = query.Remove(query.Length - 9, 9) + ") ";
                         }
                         int selectStartYear = startDate.Year;
                         int selectStartMonth = startDate.Month;
@@ -862,7 +864,7 @@ namespace Organizer
                 string monthNameInTwoDigit = GetMonthInTwoDigit(monthName);
                 {
                     string query = "SELECT FileName from LatLongDetails where  strftime('%m',Img_Date) ='" + monthNameInTwoDigit
-                        + "' and strftime('%Y', Img_Date) ='" + EscapeSqlValue(year) + "' and Organized=1 order by Img_Date";
+                        + "' and strftime('%Y', Img_Date) ='" + EscapeSqlValue(year) + "' and folderOrAccountRemoved=0 and Organized=1 order by Img_Date";
 
                     dt = pbmSqliteHelper.readerQuery(query);
 
@@ -1003,7 +1005,7 @@ namespace Organizer
                     }
                     else
                     {
-                        string query = "Select FileName from LatLongDetails where City='";
+                        string query = "Select FileName from LatLongDetails where (City='";
 
                         StringBuilder str = new StringBuilder();
 
@@ -1016,9 +1018,9 @@ namespace Organizer
                                 query = query + EscapeSqlValue(city[i]) + "' or City='";
                             }
                             // Same trim as in getPhotoCountOfCustoms: the last 9 characters of "'
-                            // or City='" go, leaving "' " to close the last city and separate it
-                            // from the date clause.
-                            query = query.Remove(query.Length - 9, 9);
+                            // or City='" go, leaving "' " to close the last city, and the
+                            // parenthesis groups the cities before the date clause.
+                            query = query.Remove(query.Length - 9, 9) + ") ";
                         }
                         int selectStartYear = startDate.Year;
                         int selectStartMonth = startDate.Month;
@@ -1121,8 +1123,7 @@ namespace Organizer
 
                 {
                     DataTable dt = new DataTable();
-                    // This list also requires folderOrAccountRemoved=0, which the tile count does
-                    // not, so it can hold fewer files than the tile shows.
+                    // Like the tile count, this list requires folderOrAccountRemoved=0.
                     string query = "Select FileName from LatLongDetails where strftime('%m',Img_Date) ='" + monthNameInTwoDigit
                         + "' and strftime('%Y', Img_Date) = '" + selectedYear + "' and folderOrAccountRemoved=0 and Organized=1 order by Img_Date";
 

@@ -85,7 +85,7 @@ namespace Organizer
         {
             try
             {
-                List<string> ListQueryStrings = new List<string>();
+                List<string> ListQueryStrings = StatsConst.listOfPhotosRquired;
                 ListQueryStrings.Clear();
                 DataTable dtReader = new DataTable();                
                 // Dates are formatted yyyy-MM-dd so that date() can parse them and the text
@@ -108,6 +108,7 @@ namespace Organizer
                         }
 
                     } 
+                    mainFrm.displayPhotosBySelection(ListQueryStrings, givenFolderName, ListQueryStrings.Count);
                 }
             }
             catch (Exception ex)
@@ -125,7 +126,7 @@ namespace Organizer
         {
             try
             {
-                List<string> ListQueryStrings = new List<string>();
+                List<string> ListQueryStrings = StatsConst.listOfPhotosRquired;
                 ListQueryStrings.Clear();
                 DataTable dtReader = new DataTable();               
                 int year = startDate.Year; int m = startDate.Month; int d = startDate.Day;
@@ -192,7 +193,8 @@ namespace Organizer
 
                     }
             }
-
+                if (ListQueryStrings.Count > 0)
+                    mainFrm.displayPhotosBySelection(ListQueryStrings, givenFolderName, ListQueryStrings.Count);
              }
             catch (Exception ex)
             {

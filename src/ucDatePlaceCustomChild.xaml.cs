@@ -137,7 +137,8 @@ namespace Organizer
         {
             try
             {
-                int photoCntByPlace = getPhotosCount_byPlace(given_city);
+                // The UNRESOLVED tile counts the rows with an empty City, the ones its click lists.
+                int photoCntByPlace = given_city.ToUpper() == "UNRESOLVED" ? GetCityNullFiles() : getPhotosCount_byPlace(given_city);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     lbl_MonthYearName.Content = nm;
@@ -154,6 +155,7 @@ namespace Organizer
                     {
                         lbl_MonthYearName.Content = "No EXIF data";
                         lbl_photosCount.Content = "(" + Count_No_Exif.ToString() + ")";
+                        lbl_MonthYearName.ToolTip = "Contains " + Count_No_Exif.ToString() + " photos of No EXIF data";
                     }));
                 }
             }
@@ -366,39 +368,44 @@ namespace Organizer
         {
             try
             {
-                if (selectedView.ToUpper() == "BY DATE") // by date
+                // Every tile fills the one shared list and shows it, so the tiles' loads run one
+                // at a time.
+                lock (StatsConst.listOfPhotosRquired)
                 {
-                    // "WITHOUT DATE" in the month slot selects the rows with an empty Img_Date
-                    // instead of a real month.
-                    if (given_month.ToUpper() == "WITHOUT DATE")
+                    if (selectedView.ToUpper() == "BY DATE") // by date
                     {
-                        GetPhotos_ByWODate();
+                        // "WITHOUT DATE" in the month slot selects the rows with an empty Img_Date
+                        // instead of a real month.
+                        if (given_month.ToUpper() == "WITHOUT DATE")
+                        {
+                            GetPhotos_ByWODate();
+                        }
+                        else
+                        {
+                            // given_year must parse as an integer. Otherwise Convert throws and the
+                            // exception is reported by the catch below.
+                            GetPhotos_ByDate(given_month, Convert.ToInt32(given_year));
+                        }
                     }
-                    else
+                    else if (selectedView.ToUpper() == "BY PLACE")
                     {
-                        // given_year must parse as an integer. Otherwise Convert throws and the
-                        // exception is reported by the catch below.
-                        GetPhotos_ByDate(given_month, Convert.ToInt32(given_year));
+                        if (given_city.ToUpper() == "UNRESOLVED")
+                        {
+                            GetCityNullFiles_toShow();
+                        }
+                        else if (given_city.ToUpper() == "NOEXIF")
+                        {
+                            GetFilesLatLonNull_toShow();
+                        }
+                        else
+                        {
+                            GetPhotos_ByPlace(given_city);
+                        }
                     }
-                }
-                else if (selectedView.ToUpper() == "BY PLACE")
-                {
-                    if (given_city.ToUpper() == "UNRESOLVED")
+                    else if (selectedView.ToUpper() == "BY CUSTOM") // by customs
                     {
-                        GetCityNullFiles_toShow();
+                        getPhotosOfCustomsSelectedFolders(given_customFolder);
                     }
-                    else if (given_city.ToUpper() == "NOEXIF")
-                    {
-                        GetFilesLatLonNull_toShow();
-                    }
-                    else
-                    {
-                        GetPhotos_ByPlace(given_city);
-                    }
-                }
-                else if (selectedView.ToUpper() == "BY CUSTOM") // by customs
-                {
-                    getPhotosOfCustomsSelectedFolders(given_customFolder);
                 }
             }
             catch (Exception ex)
@@ -627,7 +634,7 @@ namespace Organizer
                     }
                     else
                     {
-                        string str = "Select FileName from LatLongDetails where City='";
+                        string str = "Select FileName from LatLongDetails where (City='";
                         StringBuilder citiesCustomFolder = new StringBuilder();
                         int citiesCount = city.Count;
                         if (citiesCount > 0)
@@ -637,10 +644,10 @@ namespace Organizer
                                 str = str + sqlText(city[x]) + "' or City='";
                             }
                             // Removing 9 characters strips the trailing "or City='" but keeps "'
-                            // ", which closes the last literal and leaves a space before any
-                            // appended "and". For example, one city Paris gives "City='Paris' or
-                            // City='", which becomes "City='Paris' ".
-                            str = str.Remove(str.Length - 9, 9);
+                            // ", which closes the last literal, and the parenthesis groups the
+                            // cities before any appended "and". For example, one city Paris gives
+                            // "(City='Paris' or City='", which becomes "(City='Paris' ) ".
+                            str = str.Remove(str.Length - 9, 9) + ") ";
                         }
 
                         int year = startDate.Year;
@@ -710,7 +717,7 @@ namespace Organizer
                     }
                     else
                     {
-                        string str = "Select FileName from LatLongDetails where City='";
+                        string str = "Select FileName from LatLongDetails where (City='";
                         StringBuilder citiesCustomFolder = new StringBuilder();
                         int citiesCount = city.Count;
                         if (citiesCount > 0)
@@ -719,7 +726,7 @@ namespace Organizer
                             {
                                 str = str + sqlText(city[x]) + "' or City='";
                             }
-                            str = str.Remove(str.Length - 9, 9);
+                            str = str.Remove(str.Length - 9, 9) + ") ";
                         }
 
                         int year = startDate.Year;
@@ -898,7 +905,7 @@ namespace Organizer
 
                 // The year is compared as text with strftime('%Y'), so "2019" matches and "19"
                 // does not.
-                string str = "SELECT FileName from LatLongDetails where  strftime('%m',Img_Date) ='" + month_2digit + "' and strftime('%Y', Img_Date) ='" + sqlText(year) + "' and Organized=1 order by Img_Date";
+                string str = "SELECT FileName from LatLongDetails where  strftime('%m',Img_Date) ='" + month_2digit + "' and strftime('%Y', Img_Date) ='" + sqlText(year) + "' and folderOrAccountRemoved=0 and Organized=1 order by Img_Date";
                 dt = pbmSqliteHelper.readerQuery(str);
                 return dt.Rows.Count;
             }
@@ -913,7 +920,7 @@ namespace Organizer
             DataTable dt = new DataTable();
             try
             {
-                string str = "SELECT FileName from LatLongDetails where City='" + sqlText(cityName) + "' and Organized=1";
+                string str = "SELECT FileName from LatLongDetails where City='" + sqlText(cityName) + "' and folderOrAccountRemoved=0 and Organized=1";
                 dt = pbmSqliteHelper.readerQuery(str);
                 return dt.Rows.Count;
             }

@@ -49,6 +49,9 @@ namespace Organizer.Tests
             var range = WorldArea.GetAll("", "", new DateTime(2019, 1, 1), new DateTime(2020, 12, 31), "", "");
             Assert.Equal(new[] { "2019", "2020" }, range.Select(y => y.Name));
             Assert.Empty(WorldArea.GetAll("", "", new DateTime(2020, 1, 1), new DateTime(2020, 12, 31), "Paris", "Trip"));
+            // A range of March to May lists only the months it covers, by year and by city.
+            Assert.Equal(new[] { "Mar 2019" }, WorldArea.GetAll("", "", new DateTime(2019, 3, 1), new DateTime(2019, 5, 31), "", "")[0].Countries.Select(m => m.Name));
+            Assert.Equal(new[] { "Mar 2019" }, WorldArea.GetAll("", "", new DateTime(2019, 3, 1), new DateTime(2019, 5, 31), "Paris", "Trip")[0].Countries.Select(m => m.Name));
             Assert.Equal(new[] { "Mar 2019", "July 2019" }, WorldArea.GetAll("", "", "Paris", "Trip")[0].Countries.Select(m => m.Name));
         }
 
