@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Data.SQLite;
 using System.Device.Location;
 using System.Diagnostics;
@@ -254,8 +255,8 @@ namespace Organizer
                             string lat = "", lon = "", city = "", country = "";
                             if (latLon != null)
                             {
-                                lat = latLon[0].ToString();
-                                lon = latLon[1].ToString();
+                                lat = latLon[0].ToString(CultureInfo.InvariantCulture);
+                                lon = latLon[1].ToString(CultureInfo.InvariantCulture);
                                 GeoCoordinate photoPlace = new GeoCoordinate(latLon[0], latLon[1]);
                                 double nearestKm = 50;
                                 DataTable dtCities = pbmSqliteHelper.readerQuery("select City,Country,Lat,Lon from addressDatabase where Lat is not null and ABS(Lat - @lat) < 1", new SQLiteParameter("@lat", latLon[0]));

@@ -17,6 +17,7 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using FlickrNet;
 using ExifLib;
@@ -513,7 +514,7 @@ namespace Organizer
                                 // The file name on disk is the last URL segment alone. Two URLs
                                 // ending in the same name share one file, and the second is
                                 // treated as already present.
-                                string fileName = System.IO.Path.GetFileName(tb_UrlFlickr.Rows[i]["url"].ToString());
+                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -610,7 +611,7 @@ namespace Organizer
                                 // above.
                                 System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(baseFolderPath);
 
-                                string fileName = System.IO.Path.GetFileName(tb_UrlFlickr.Rows[i]["url"].ToString());
+                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -731,7 +732,7 @@ namespace Organizer
                             if (System.IO.Directory.Exists(baseFolderPath))
                             {
 
-                                string fileName = System.IO.Path.GetFileName(tb_UrlFlickr.Rows[i]["url"].ToString());
+                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -817,7 +818,7 @@ namespace Organizer
 
                                 System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(baseFolderPath);
 
-                                string fileName = System.IO.Path.GetFileName(tb_UrlFlickr.Rows[i]["url"].ToString());
+                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -935,8 +936,8 @@ namespace Organizer
                         List<double> listLat = new List<double>();
                         List<double> listLon = new List<double>();
 
-                        string lat = dd[0].ToString();
-                        string lon = dd[1].ToString();
+                        string lat = dd[0].ToString(CultureInfo.InvariantCulture);
+                        string lon = dd[1].ToString(CultureInfo.InvariantCulture);
                         DataTable tb_UrlFlickr = new DataTable();
                         object objCnt = null;
 
@@ -958,8 +959,8 @@ namespace Organizer
                                 listLat.Add(tb_Lat);
                                 listLon.Add(tb_Lon);
 
-                                double num_Lat = Convert.ToDouble(lat);
-                                double num_Lon = Convert.ToDouble(lon);
+                                double num_Lat = Convert.ToDouble(lat, CultureInfo.InvariantCulture);
+                                double num_Lon = Convert.ToDouble(lon, CultureInfo.InvariantCulture);
                                 // Nearest latitude and nearest longitude are picked separately
                                 // from the rows seen so far, so the pair compared below need not
                                 // come from one row. On a tie, the strict "<" keeps the later
@@ -985,23 +986,23 @@ namespace Organizer
 
 
                                 }
-
-
-
-                                string fileName = System.IO.Path.GetFileName(baseFolderPath);
-
-                                string fileTobeDownloaded = System.IO.Path.Combine(baseFolderPath, fileName);
-                                insertLatLongDateIntoDB(baseFolderPath, lat, lon, dateTime_str, baseFolderPath, sourceAct_id);
-
-                                // The main window's totals, year/month and city lists are
-                                // refreshed after each photo is recorded.
-                                mainFrm.getAndShowTotalCount();
-                                mainFrm.photosHome_getYearsAndMonths_1();
-                                mainFrm.photosHome_getCity_1();
-                                return 1;
                             }
                             catch (Exception e) { if (StatsConst.showExceptionMessage == true) MessageBox.Show(e.ToString()); return 0; }
                         }
+
+                        // As in the folder scan, the photo is recorded after the city search,
+                        // whether or not a city was found.
+                        string fileName = System.IO.Path.GetFileName(baseFolderPath);
+
+                        string fileTobeDownloaded = System.IO.Path.Combine(baseFolderPath, fileName);
+                        insertLatLongDateIntoDB(baseFolderPath, lat, lon, dateTime_str, baseFolderPath, sourceAct_id);
+
+                        // The main window's totals, year/month and city lists are
+                        // refreshed after each photo is recorded.
+                        mainFrm.getAndShowTotalCount();
+                        mainFrm.photosHome_getYearsAndMonths_1();
+                        mainFrm.photosHome_getCity_1();
+                        return 1;
                     }
                     else
                     {
@@ -1076,7 +1077,7 @@ namespace Organizer
 
             try
             {
-                for (int i = 0; i < urlToDownload.Count; i++)
+                for (int i = 0; urlToDownload.Count > 0; i++)
                 {
                     Console.WriteLine("url download count : >> " + i.ToString());
                     try
@@ -1823,8 +1824,8 @@ namespace Organizer
                                 List<double> listLat = new List<double>();
                                 List<double> listLon = new List<double>();
 
-                                string lat = dd[0].ToString();
-                                string lon = dd[1].ToString();
+                                string lat = dd[0].ToString(CultureInfo.InvariantCulture);
+                                string lon = dd[1].ToString(CultureInfo.InvariantCulture);
                                 DataTable tb_UrlFlickr = new DataTable();
                                 object objCnt = null;
 
@@ -1843,8 +1844,8 @@ namespace Organizer
                                         listLat.Add(tb_Lat);
                                         listLon.Add(tb_Lon);
 
-                                        double num_Lat = Convert.ToDouble(lat);
-                                        double num_Lon = Convert.ToDouble(lon);
+                                        double num_Lat = Convert.ToDouble(lat, CultureInfo.InvariantCulture);
+                                        double num_Lon = Convert.ToDouble(lon, CultureInfo.InvariantCulture);
                                         var nearestCoordLat = listLat.Aggregate((x, y) => Math.Abs(x - num_Lat) < Math.Abs(y - num_Lat) ? x : y);
                                         var nearestCoordLon = listLon.Aggregate((x, y) => Math.Abs(x - num_Lon) < Math.Abs(y - num_Lon) ? x : y);
 
@@ -1939,6 +1940,8 @@ namespace Organizer
                     {
                         try
                         {
+                            // Each latitude starts with no address parts of its own.
+                            city = state = country = "";
 
 
                             // Only the first longitude found for the latitude is sent. Rows that
