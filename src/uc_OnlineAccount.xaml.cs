@@ -291,16 +291,16 @@ namespace Organizer
 
 
 
-                DataTable tb_ = new DataTable();
-                string str__ = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(flickrUser_actID) + "'";
-                tb_ = pbmSqliteHelper.readerQuery(str__);
+                DataTable allUrls = new DataTable();
+                string allUrlsQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(flickrUser_actID) + "'";
+                allUrls = pbmSqliteHelper.readerQuery(allUrlsQuery);
                 DataTable tb_url_down = new DataTable();
-                string str__dwnl = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(flickrUser_actID) + "' and downloaded=1 and organized=1";
-                tb_url_down = pbmSqliteHelper.readerQuery(str__dwnl);
+                string organizedUrlsQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(flickrUser_actID) + "' and downloaded=1 and organized=1";
+                tb_url_down = pbmSqliteHelper.readerQuery(organizedUrlsQuery);
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    lblCheck.Content = tb_url_down.Rows.Count.ToString() + " / " + tb_.Rows.Count.ToString() + " photos organized";
+                    lblCheck.Content = tb_url_down.Rows.Count.ToString() + " / " + allUrls.Rows.Count.ToString() + " photos organized";
                 }));
 
                 this.Dispatcher.Invoke(new Action(() =>
@@ -341,12 +341,12 @@ namespace Organizer
 
 
 
-                DataTable tb_ = new DataTable();
-                string str__ = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(flickrUser_actID) + "'";
-                tb_ = pbmSqliteHelper.readerQuery(str__);
+                DataTable allUrls = new DataTable();
+                string allUrlsQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(flickrUser_actID) + "'";
+                allUrls = pbmSqliteHelper.readerQuery(allUrlsQuery);
                 // This loop only shows the stored rows as a running count. counter then carries on
                 // from that total as new photos are found.
-                for (int i = 0; i < tb_.Rows.Count; i++)
+                for (int i = 0; i < allUrls.Rows.Count; i++)
                 {
                     try
                     {
@@ -365,7 +365,7 @@ namespace Organizer
 
 
                 // Rows recorded in an earlier run are fetched before the album listing starts.
-                DownloadAndSaveToComputer_Test("FLICKR", flickrUser_actID);
+                DownloadAndOrganize("FLICKR", flickrUser_actID);
 
 
                 // Turns off FlickrNet's response cache for this instance, so the album list and
@@ -447,7 +447,7 @@ namespace Organizer
                                         // Runs a full pass after each new photo. Files already on
                                         // disk are skipped, so mostly the new photo and any
                                         // earlier failures are fetched.
-                                        DownloadAndSaveToComputer_Test("FLICKR", flickrUser_actID, albumCount);
+                                        DownloadAndOrganize("FLICKR", flickrUser_actID, albumCount);
                                     }
 
                                     else
@@ -475,7 +475,7 @@ namespace Organizer
         /// account folder, then sets downloaded and organized per row. This overload adds the album
         /// count to the progress text.
         /// </summary>
-        private void DownloadAndSaveToComputer_Test(string actType, string ActUserId, int albumCount)
+        private void DownloadAndOrganize(string actType, string ActUserId, int albumCount)
         {
             try
             {
@@ -488,7 +488,7 @@ namespace Organizer
 
                     int counter = 0;
                     string baseFolderPath = "";
-                    string str___ = "";
+                    string urlQuery = "";
                     if (actType.ToUpper() == "FLICKR")
                     {
                         baseFolderPath = masterFolder_Loc + "Flickr\\" + ActUserId;
@@ -498,13 +498,13 @@ namespace Organizer
                     {
                         baseFolderPath = masterFolder_Loc + "Smugmug\\" + ActUserId;
                     }
-                    DataTable tb_UrlFlickr = new DataTable();
+                    DataTable urlRows = new DataTable();
 
-                    str___ = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(ActUserId) + "'";
-                    tb_UrlFlickr = pbmSqliteHelper.readerQuery(str___);
+                    urlQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(ActUserId) + "'";
+                    urlRows = pbmSqliteHelper.readerQuery(urlQuery);
 
 
-                    for (int i = 0; i < tb_UrlFlickr.Rows.Count; i++)
+                    for (int i = 0; i < urlRows.Rows.Count; i++)
                     {
                         try
                         {
@@ -514,7 +514,7 @@ namespace Organizer
                                 // The file name on disk is the last URL segment alone. Two URLs
                                 // ending in the same name share one file, and the second is
                                 // treated as already present.
-                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
+                                string fileName = System.IO.Path.GetFileName(new Uri(urlRows.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -524,17 +524,17 @@ namespace Organizer
                                     // as they are and only the label is refreshed.
                                     if (!File.Exists(fileTobeDownloaded))
                                     {
-                                        if (DownloadImageAsynch_Test(tb_UrlFlickr.Rows[i]["url"].ToString(), fileTobeDownloaded))
+                                        if (TryDownloadImage(urlRows.Rows[i]["url"].ToString(), fileTobeDownloaded))
                                         {
                                             // downloaded is set only after the fetch returned
                                             // true. A failed fetch leaves the file absent, so the
                                             // next pass tries that URL again.
-                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                             int status = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1);
 
                                             // The file path is passed as both path arguments,
                                             // since the method records a single file.
-                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertIntoDb_Test(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
+                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertFileIntoDb(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
                                             if (statusOf_OrganizDb == 1)
                                             {
 
@@ -542,7 +542,7 @@ namespace Organizer
                                                 // organized is set only when the file was recorded
                                                 // in LatLongDetails. The label counts rows with both
                                                 // flags set.
-                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                                 int status_org = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1_org);
                                                 if (status_org == 1)
                                                 {
@@ -611,7 +611,7 @@ namespace Organizer
                                 // above.
                                 System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(baseFolderPath);
 
-                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
+                                string fileName = System.IO.Path.GetFileName(new Uri(urlRows.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -619,17 +619,17 @@ namespace Organizer
 
                                     if (!File.Exists(fileTobeDownloaded))
                                     {
-                                        if (DownloadImageAsynch_Test(tb_UrlFlickr.Rows[i]["url"].ToString(), fileTobeDownloaded))
+                                        if (TryDownloadImage(urlRows.Rows[i]["url"].ToString(), fileTobeDownloaded))
                                         {
-                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                             int status = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1);
 
-                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertIntoDb_Test(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
+                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertFileIntoDb(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
                                             if (statusOf_OrganizDb == 1)
                                             {
 
 
-                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                                 int status_org = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1_org);
                                                 if (status_org == 1)
                                                 {
@@ -698,7 +698,7 @@ namespace Organizer
         /// Same pass as the three-argument overload, with progress text that carries no album
         /// count.
         /// </summary>
-        private void DownloadAndSaveToComputer_Test(string actType, string ActUserId)
+        private void DownloadAndOrganize(string actType, string ActUserId)
         {
             try
             {
@@ -709,7 +709,7 @@ namespace Organizer
 
                     int counter = 0;
                     string baseFolderPath = "";
-                    string str___ = "";
+                    string urlQuery = "";
                     if (actType.ToUpper() == "FLICKR")
                     {
                         baseFolderPath = masterFolder_Loc + "Flickr\\" + ActUserId;
@@ -719,20 +719,20 @@ namespace Organizer
                     {
                         baseFolderPath = masterFolder_Loc + "Smugmug\\" + ActUserId;
                     }
-                    DataTable tb_UrlFlickr = new DataTable();
+                    DataTable urlRows = new DataTable();
 
-                    str___ = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(ActUserId) + "'";
-                    tb_UrlFlickr = pbmSqliteHelper.readerQuery(str___);
+                    urlQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(ActUserId) + "'";
+                    urlRows = pbmSqliteHelper.readerQuery(urlQuery);
 
 
-                    for (int i = 0; i < tb_UrlFlickr.Rows.Count; i++)
+                    for (int i = 0; i < urlRows.Rows.Count; i++)
                     {
                         try
                         {
                             if (System.IO.Directory.Exists(baseFolderPath))
                             {
 
-                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
+                                string fileName = System.IO.Path.GetFileName(new Uri(urlRows.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -742,17 +742,17 @@ namespace Organizer
                                     {
 
 
-                                        if (DownloadImageAsynch_Test(tb_UrlFlickr.Rows[i]["url"].ToString(), fileTobeDownloaded))
+                                        if (TryDownloadImage(urlRows.Rows[i]["url"].ToString(), fileTobeDownloaded))
                                         {
-                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                             int status = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1);
 
-                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertIntoDb_Test(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
+                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertFileIntoDb(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
                                             if (statusOf_OrganizDb == 1)
                                             {
 
 
-                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                                 int status_org = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1_org);
                                                 if (status_org == 1)
                                                 {
@@ -818,7 +818,7 @@ namespace Organizer
 
                                 System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(baseFolderPath);
 
-                                string fileName = System.IO.Path.GetFileName(new Uri(tb_UrlFlickr.Rows[i]["url"].ToString()).LocalPath);
+                                string fileName = System.IO.Path.GetFileName(new Uri(urlRows.Rows[i]["url"].ToString()).LocalPath);
                                 if (fileName != "")
                                 {
 
@@ -828,17 +828,17 @@ namespace Organizer
                                     {
 
 
-                                        if (DownloadImageAsynch_Test(tb_UrlFlickr.Rows[i]["url"].ToString(), fileTobeDownloaded))
+                                        if (TryDownloadImage(urlRows.Rows[i]["url"].ToString(), fileTobeDownloaded))
                                         {
-                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                            string str_query_1 = "update pbmHttpUrl set downloaded='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                             int status = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1);
 
-                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertIntoDb_Test(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
+                                            int statusOf_OrganizDb = GetLatLongDateTimeAndInsertFileIntoDb(fileTobeDownloaded, fileTobeDownloaded, ActUserId);
                                             if (statusOf_OrganizDb == 1)
                                             {
 
 
-                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(tb_UrlFlickr.Rows[i]["url"].ToString()) + "'";
+                                                string str_query_1_org = "update pbmHttpUrl set organized='1' where url='" + sqlText(urlRows.Rows[i]["url"].ToString()) + "'";
                                                 int status_org = pbmSqliteHelper.insertDeleteUpdateQuery(str_query_1_org);
                                                 if (status_org == 1)
                                                 {
@@ -903,11 +903,10 @@ namespace Organizer
             catch (Exception ex) { if (StatsConst.showExceptionMessage == true) MessageBox.Show(ex.ToString()); }
         }
         /// <summary>
-        /// Records one downloaded file. Despite its name, baseFolderPath here is the full file
-        /// path. Returns 1 when the file is recorded or was recorded before, and 0 when an
+        /// Records one downloaded file. Returns 1 when the file is recorded or was recorded before, and 0 when an
         /// exception is caught, in which case callers leave the organized flag at 0.
         /// </summary>
-        public int GetLatLongDateTimeAndInsertIntoDb_Test(string baseFolderPath, string addedFolderPath, string sourceAct_id)
+        public int GetLatLongDateTimeAndInsertFileIntoDb(string filePath, string addedFolderPath, string sourceAct_id)
         {
             try
             {
@@ -918,10 +917,10 @@ namespace Organizer
 
                 // A file is "already recorded" when LatLongDetails holds the same full path for
                 // the same account id. It then returns 1 with no new row.
-                if (CheckFileExistOrNot(baseFolderPath, sourceAct_id) == false)
+                if (CheckFileExistOrNot(filePath, sourceAct_id) == false)
                 {
-                    double[] dd = GetLatLongFromImage(baseFolderPath);
-                    Uri file_Path_uri = new Uri(baseFolderPath);
+                    double[] latLong = GetLatLongFromImage(filePath);
+                    Uri file_Path_uri = new Uri(filePath);
                     ExifMetaInfo mi = new ExifMetaInfo(file_Path_uri);
 
                     string dateTime_str = mi.DateImageTaken.ToString();
@@ -929,16 +928,16 @@ namespace Organizer
 
 
 
-                    if (dd != null)
+                    if (latLong != null)
                     {
                         List<int> ids = new List<int>();
                         List<int> idsTotal = new List<int>();
                         List<double> listLat = new List<double>();
                         List<double> listLon = new List<double>();
 
-                        string lat = dd[0].ToString(CultureInfo.InvariantCulture);
-                        string lon = dd[1].ToString(CultureInfo.InvariantCulture);
-                        DataTable tb_UrlFlickr = new DataTable();
+                        string lat = latLong[0].ToString(CultureInfo.InvariantCulture);
+                        string lon = latLong[1].ToString(CultureInfo.InvariantCulture);
+                        DataTable nearbyCities = new DataTable();
                         object objCnt = null;
 
                         DataTable dt_gps = new DataTable();
@@ -946,15 +945,15 @@ namespace Organizer
                         // in latitude, which is not always nearest in distance. The latitude is
                         // placed in the SQL as unquoted number text.
                         string str_gps = "select City,Lat,Lon,total from addressDatabase where Lat is not null ORDER BY ABS(Lat - " + lat + ")";
-                        tb_UrlFlickr = pbmSqliteHelper.readerQuery(str_gps);
-                        for (int i = 0; i < tb_UrlFlickr.Rows.Count; i++)
+                        nearbyCities = pbmSqliteHelper.readerQuery(str_gps);
+                        for (int i = 0; i < nearbyCities.Rows.Count; i++)
                         {
                             try
                             {
 
 
-                                double tb_Lat = Convert.ToDouble(tb_UrlFlickr.Rows[i]["Lat"]);
-                                double tb_Lon = Convert.ToDouble(tb_UrlFlickr.Rows[i]["Lon"]);
+                                double tb_Lat = Convert.ToDouble(nearbyCities.Rows[i]["Lat"]);
+                                double tb_Lon = Convert.ToDouble(nearbyCities.Rows[i]["Lon"]);
 
                                 listLat.Add(tb_Lat);
                                 listLon.Add(tb_Lon);
@@ -968,10 +967,10 @@ namespace Organizer
                                 var nearestCoordLat = listLat.Aggregate((x, y) => Math.Abs(x - num_Lat) < Math.Abs(y - num_Lat) ? x : y);
                                 var nearestCoordLon = listLon.Aggregate((x, y) => Math.Abs(x - num_Lon) < Math.Abs(y - num_Lon) ? x : y);
 
-                                var seattle = new GeoCoordinate(num_Lat, num_Lon);
-                                var tacoma = new GeoCoordinate(nearestCoordLat, nearestCoordLon);
+                                var photoPosition = new GeoCoordinate(num_Lat, num_Lon);
+                                var nearestPosition = new GeoCoordinate(nearestCoordLat, nearestCoordLon);
 
-                                double meters1 = seattle.GetDistanceTo(tacoma);
+                                double meters1 = photoPosition.GetDistanceTo(nearestPosition);
                                 double distanceInKm1 = meters1 / 1000;
                                 // Convert.ToInt32 rounds to the nearest whole number, with halves
                                 // going to even. So 49.6 km becomes 50 and fails the "< 50" test,
@@ -980,7 +979,7 @@ namespace Organizer
 
                                 if (distanceInKm2 < 50)
                                 {
-                                    string str_gps1 = "select City,Country,Lat,Lon from addressDatabase where Lat is not null and Lat ='" + tb_UrlFlickr.Rows[i]["Lat"].ToString() + "' and Lon='" + tb_UrlFlickr.Rows[i]["Lon"].ToString() + "'";
+                                    string str_gps1 = "select City,Country,Lat,Lon from addressDatabase where Lat is not null and Lat ='" + nearbyCities.Rows[i]["Lat"].ToString() + "' and Lon='" + nearbyCities.Rows[i]["Lon"].ToString() + "'";
                                     dt_gps = pbmSqliteHelper.readerQuery(str_gps1);
                                     break;
 
@@ -992,10 +991,10 @@ namespace Organizer
 
                         // As in the folder scan, the photo is recorded after the city search,
                         // whether or not a city was found.
-                        string fileName = System.IO.Path.GetFileName(baseFolderPath);
+                        string fileName = System.IO.Path.GetFileName(filePath);
 
-                        string fileTobeDownloaded = System.IO.Path.Combine(baseFolderPath, fileName);
-                        insertLatLongDateIntoDB(baseFolderPath, lat, lon, dateTime_str, baseFolderPath, sourceAct_id);
+                        string fileTobeDownloaded = System.IO.Path.Combine(filePath, fileName);
+                        insertLatLongDateIntoDB(filePath, lat, lon, dateTime_str, filePath, sourceAct_id);
 
                         // The main window's totals, year/month and city lists are
                         // refreshed after each photo is recorded.
@@ -1006,12 +1005,12 @@ namespace Organizer
                     }
                     else
                     {
-                        string fileName_1 = System.IO.Path.GetFileName(baseFolderPath);
+                        string fileName_1 = System.IO.Path.GetFileName(filePath);
 
-                        string fileTobeDownloaded_1 = System.IO.Path.Combine(baseFolderPath, fileName_1);
+                        string fileTobeDownloaded_1 = System.IO.Path.Combine(filePath, fileName_1);
                         // With no GPS tags, the row is stored with empty Lat and Lon strings and
                         // the photo date only.
-                        insertLatLongDateIntoDB(baseFolderPath, "", "", dateTime_str, baseFolderPath, sourceAct_id);
+                        insertLatLongDateIntoDB(filePath, "", "", dateTime_str, filePath, sourceAct_id);
 
                         mainFrm.getAndShowTotalCount();
                         mainFrm.photosHome_getYearsAndMonths_1();
@@ -1101,10 +1100,10 @@ namespace Organizer
         }
 
         /// <summary>
-        /// Despite its name, this blocks until the file is saved. Returns true only when
+        /// This blocks until the file is saved. Returns true only when
         /// DownloadFile completed, and false on any exception.
         /// </summary>
-        public bool DownloadImageAsynch_Test(string photo_url, string pathToDownload)
+        public bool TryDownloadImage(string photo_url, string pathToDownload)
         {
             try
             {
@@ -1155,7 +1154,7 @@ namespace Organizer
         private int insertHttpUrlInDb(string url, string photoId, string folderId, string albumName, string photoVideoTitle, DateTime photoVideoDate, string account_type)
         {
             string qr = "";
-            int rwsAfct = 0;
+            int rowsAffected = 0;
             try
             {
                 string original_url = url;
@@ -1202,7 +1201,7 @@ namespace Organizer
                 // a repeat scan of the same album finds the row already there.
                 qr = "SELECT pbmHttpUrlId from pbmHttpUrl where checksumSimple = '" + uniqueKey.Replace("'", "''") + "'";
 
-                object data = (object)pbmSqliteHelper.scalarQuery(qr);
+                object data = pbmSqliteHelper.scalarQuery(qr);
 
                 if (data == null)
                 {
@@ -1249,12 +1248,12 @@ namespace Organizer
                         qr = "INSERT INTO pbmHttpUrl (sourceActUserId, url, accountType, photoId, checksum, albumName, photoVideoTitle, photoVideoDate, folderId, checksumSimple) VALUES ('" + sqlText(Smugmug_userID) + "','" + sqlText(original_url) + "','" + sqlText(account_type) + "','" + sqlText(photoId) + "','" + checksum + "','" + albumName.Replace("'", "''") + "','" + photoVideoTitle.Replace("'", "''") + "','" + dt + "','" + folderId.Replace("'", "''") + "','" + uniqueKey.Replace("'", "''") + "')";
                     }
 
-                    rwsAfct = pbmSqliteHelper.insertDeleteUpdateQuery(qr);
+                    rowsAffected = pbmSqliteHelper.insertDeleteUpdateQuery(qr);
                 }
                 else
                 {
                 }
-                return rwsAfct;
+                return rowsAffected;
 
             }
             catch (Exception ex) { return 0; }
@@ -1311,18 +1310,18 @@ namespace Organizer
                 {
                     baseFolderPath = masterFolder_Loc + "Smugmug\\" + ActUserId;
                 }
-                DataTable tb_UrlFlickr = new DataTable();
+                DataTable urlRows = new DataTable();
 
-                string str___ = "Select url from pbmHttpUrl where accountType='" + sqlText(actType) + "' and sourceActUserId='" + sqlText(ActUserId) + "' and downloaded=0";
-                tb_UrlFlickr = pbmSqliteHelper.readerQuery(str___);
-                for (int i = 0; i < tb_UrlFlickr.Rows.Count; i++)
+                string urlQuery = "Select url from pbmHttpUrl where accountType='" + sqlText(actType) + "' and sourceActUserId='" + sqlText(ActUserId) + "' and downloaded=0";
+                urlRows = pbmSqliteHelper.readerQuery(urlQuery);
+                for (int i = 0; i < urlRows.Rows.Count; i++)
                 {
                     try
                     {
                         if (System.IO.Directory.Exists(baseFolderPath))
                         {
 
-                            Uri myUri = new Uri(tb_UrlFlickr.Rows[i]["url"].ToString());
+                            Uri myUri = new Uri(urlRows.Rows[i]["url"].ToString());
 
                             // LocalPath drops the query string, so ".../ab.jpg?x=1" is saved as
                             // "ab.jpg".
@@ -1339,13 +1338,13 @@ namespace Organizer
                                     counter++;
                                     this.Dispatcher.Invoke(new Action(() =>
                                     {
-                                        lblCheck.Content = "Downloading photos : " + counter.ToString() + " / " + tb_UrlFlickr.Rows.Count.ToString();
+                                        lblCheck.Content = "Downloading photos : " + counter.ToString() + " / " + urlRows.Rows.Count.ToString();
 
                                     }));
 
-                                    DownloadImageAsynch(tb_UrlFlickr.Rows[i]["url"].ToString(), fileTobeDownloaded);
+                                    DownloadImage(urlRows.Rows[i]["url"].ToString(), fileTobeDownloaded);
 
-                                    updateDownloadedPhotoCol(actType, ActUserId, tb_UrlFlickr.Rows[i]["url"].ToString());
+                                    updateDownloadedPhotoCol(actType, ActUserId, urlRows.Rows[i]["url"].ToString());
                                 }
 
                             }
@@ -1360,7 +1359,7 @@ namespace Organizer
 
                             System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(baseFolderPath);
 
-                            Uri myUri = new Uri(tb_UrlFlickr.Rows[i]["url"].ToString());
+                            Uri myUri = new Uri(urlRows.Rows[i]["url"].ToString());
 
                             string fileName = System.IO.Path.GetFileName(myUri.LocalPath);
                             if (fileName != "")
@@ -1373,12 +1372,12 @@ namespace Organizer
                                     counter++;
                                     this.Dispatcher.Invoke(new Action(() =>
                                     {
-                                        lblCheck.Content = "Downloading photos : " + counter.ToString() + " / " + tb_UrlFlickr.Rows.Count.ToString();
+                                        lblCheck.Content = "Downloading photos : " + counter.ToString() + " / " + urlRows.Rows.Count.ToString();
 
                                     }));
 
-                                    DownloadImageAsynch(tb_UrlFlickr.Rows[i]["url"].ToString(), fileTobeDownloaded);
-                                    updateDownloadedPhotoCol(actType, ActUserId, tb_UrlFlickr.Rows[i]["url"].ToString());
+                                    DownloadImage(urlRows.Rows[i]["url"].ToString(), fileTobeDownloaded);
+                                    updateDownloadedPhotoCol(actType, ActUserId, urlRows.Rows[i]["url"].ToString());
                                 }
 
                             }
@@ -1402,17 +1401,17 @@ namespace Organizer
             try
             {
                 string qr = "update pbmHttpUrl set downloaded=1 where accountType='" + sqlText(actType) + "' and sourceActUserId='" + sqlText(ActUserId) + "' and url='" + sqlText(url) + "'";
-                object data = (object)pbmSqliteHelper.scalarQuery(qr);
+                object data = pbmSqliteHelper.scalarQuery(qr);
 
             }
 
             catch (Exception ex) { if (StatsConst.showExceptionMessage == true) MessageBox.Show(ex.ToString()); }
         }
         /// <summary>
-        /// Despite its name, this blocks until the file is saved. Errors are caught here and are
+        /// This blocks until the file is saved. Errors are caught here and are
         /// not reported to the caller.
         /// </summary>
-        public void DownloadImageAsynch(string photo_url, string pathToDownload)
+        public void DownloadImage(string photo_url, string pathToDownload)
         {
             try
             {
@@ -1442,16 +1441,16 @@ namespace Organizer
 
 
 
-                DataTable tb_ = new DataTable();
-                string str__ = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(Smugmug_userID) + "'";
-                tb_ = pbmSqliteHelper.readerQuery(str__);
+                DataTable allUrls = new DataTable();
+                string allUrlsQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(Smugmug_userID) + "'";
+                allUrls = pbmSqliteHelper.readerQuery(allUrlsQuery);
                 DataTable tb_url_down = new DataTable();
-                string str__dwnl = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(Smugmug_userID) + "' and downloaded=1 and organized=1"; ;
-                tb_url_down = pbmSqliteHelper.readerQuery(str__dwnl);
+                string organizedUrlsQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(Smugmug_userID) + "' and downloaded=1 and organized=1"; ;
+                tb_url_down = pbmSqliteHelper.readerQuery(organizedUrlsQuery);
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    lblCheck.Content = tb_url_down.Rows.Count.ToString() + " / " + tb_.Rows.Count.ToString() + " photos organized so far";
+                    lblCheck.Content = tb_url_down.Rows.Count.ToString() + " / " + allUrls.Rows.Count.ToString() + " photos organized so far";
                 }));
 
                 this.Dispatcher.Invoke(new Action(() =>
@@ -1488,10 +1487,10 @@ namespace Organizer
                 }));
 
 
-                DataTable tb_ = new DataTable();
-                string str__ = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(Smugmug_userID) + "'";
-                tb_ = pbmSqliteHelper.readerQuery(str__);
-                for (int i = 0; i < tb_.Rows.Count; i++)
+                DataTable allUrls = new DataTable();
+                string allUrlsQuery = "select url from pbmHttpUrl where sourceActUserId='" + sqlText(Smugmug_userID) + "'";
+                allUrls = pbmSqliteHelper.readerQuery(allUrlsQuery);
+                for (int i = 0; i < allUrls.Rows.Count; i++)
                 {
                     try
                     {
@@ -1511,7 +1510,7 @@ namespace Organizer
 
                 // This pass runs before the token check, so photos recorded in an earlier run are
                 // fetched even when the token has since become invalid.
-                DownloadAndSaveToComputer_Test("SMUGMUG", Smugmug_userID);
+                DownloadAndOrganize("SMUGMUG", Smugmug_userID);
 
                 if (validateSmugmugNew(Smugmug_user_auth_Token, Smugmug_user_auth_Token_secret))
                 {
@@ -1548,7 +1547,7 @@ namespace Organizer
                                                 this.Dispatcher.Invoke(new Action(() =>
                                                 {
                                                 }));
-                                                 DownloadAndSaveToComputer_Test("SMUGMUG", Smugmug_userID, albumCount);
+                                                 DownloadAndOrganize("SMUGMUG", Smugmug_userID, albumCount);
                                             }
 
                                         }
@@ -1601,30 +1600,30 @@ namespace Organizer
                 Uri uri = new Uri(StrUri);
 
 
-                OAuthBase Oaut = new OAuthBase();
+                OAuthBase oAuth = new OAuthBase();
                 string OauthBase_normalizedUrl = "";
                 string OauthBase_normalizedRequestParameters = "";
-                string timestampOauth = Oaut.GenerateTimeStamp();
-                string nonceOauth = Oaut.GenerateNonce();
-                Oaut.includeVersion = true;
+                string timestampOauth = oAuth.GenerateTimeStamp();
+                string nonceOauth = oAuth.GenerateNonce();
+                oAuth.includeVersion = true;
                 // The stored tokens are used untrimmed here, unlike validateSmugmugNew, which
                 // trims them.
-                string OauthBase_signature = Oaut.GenerateSignature(uri, StatsConst.Smugmug_CONSUMER_KEY, StatsConst.Smugmug_CONSUMER_SECRET, Smugmug_user_auth_Token, Smugmug_user_auth_Token_secret, "GET", timestampOauth, nonceOauth, OAuthBase.SignatureTypes.HMACSHA1, out OauthBase_normalizedUrl, out OauthBase_normalizedRequestParameters);
+                string OauthBase_signature = oAuth.GenerateSignature(uri, StatsConst.Smugmug_CONSUMER_KEY, StatsConst.Smugmug_CONSUMER_SECRET, Smugmug_user_auth_Token, Smugmug_user_auth_Token_secret, "GET", timestampOauth, nonceOauth, OAuthBase.SignatureTypes.HMACSHA1, out OauthBase_normalizedUrl, out OauthBase_normalizedRequestParameters);
 
 
 
 
-                string get_user_Url_ = OauthBase_normalizedUrl + "?" + OauthBase_normalizedRequestParameters + "&oauth_signature=" + Oaut.UrlEncode(OauthBase_signature);
-                Uri uri_user_activity = new Uri(get_user_Url_);
+                string signedUrl = OauthBase_normalizedUrl + "?" + OauthBase_normalizedRequestParameters + "&oauth_signature=" + oAuth.UrlEncode(OauthBase_signature);
+                Uri signedUri = new Uri(signedUrl);
 
 
-                var hwr_user_act = (HttpWebRequest)WebRequest.Create(uri_user_activity);
-                var hwresp_user_act = (HttpWebResponse)hwr_user_act.GetResponse();
+                var request = (HttpWebRequest)WebRequest.Create(signedUri);
+                var response = (HttpWebResponse)request.GetResponse();
 
-                var str_actVitiy = new StreamReader(hwresp_user_act.GetResponseStream());
+                var reader = new StreamReader(response.GetResponseStream());
 
-                contents = str_actVitiy.ReadToEnd();
-                str_actVitiy.Close();
+                contents = reader.ReadToEnd();
+                reader.Close();
                 return contents;
 
             }
@@ -1688,8 +1687,8 @@ namespace Organizer
             {
                 if (mixAccount_type.ToUpper() == "FLICKR")
                 {
-                    MessageBoxResult mmb = MessageBox.Show("Do you want to remove <FLICKR> account", "Organizer", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
-                    if (mmb == MessageBoxResult.Yes)
+                    MessageBoxResult answer = MessageBox.Show("Do you want to remove <FLICKR> account", "Organizer", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+                    if (answer == MessageBoxResult.Yes)
                     {
                         string folderOrUser_name = flickrUser_actName;
                         string user_id = flickrUser_actID;
@@ -1709,14 +1708,14 @@ namespace Organizer
 
                 else if (mixAccount_type.ToUpper() == "SMUGMUG")
                 {
-                    MessageBoxResult mmb = MessageBox.Show("Do you want to remove <SMUGMUG> account", "Organizer", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
-                    if (mmb == MessageBoxResult.Yes)
+                    MessageBoxResult answer = MessageBox.Show("Do you want to remove <SMUGMUG> account", "Organizer", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+                    if (answer == MessageBoxResult.Yes)
                     {
                         string folderOrUser_name = Smugmug_userName;
                         string user_id = Smugmug_userID;
                         string account_type = Smugmug_user_act_type;
                         string query = "Delete from FolderAccountDetails where account_type='" + sqlText(account_type) + "' and user_id='" + sqlText(user_id) + "' and folderOrUser_name='" + sqlText(folderOrUser_name) + "'";
-                        object data = (object)pbmSqliteHelper.scalarQuery(query);
+                        object data = pbmSqliteHelper.scalarQuery(query);
                         // For SmugMug, photo records are removed whether or not an account row
                         // matched.
                         removeFilesOfSelectedFolder(user_id);
@@ -1746,7 +1745,7 @@ namespace Organizer
             {
                 string account_id_selected = account_id;
                 String strSQL_del = "Delete from LatLongDetails where sourceAccount_id ='" + sqlText(account_id_selected) + "'";
-                object data_det = (object)pbmSqliteHelper.scalarQuery(strSQL_del);
+                object data_det = pbmSqliteHelper.scalarQuery(strSQL_del);
             }
 
             catch (Exception ex) { if (StatsConst.showExceptionMessage == true) MessageBox.Show(ex.ToString()); }
@@ -1761,7 +1760,7 @@ namespace Organizer
             try
             {
                 string strsql1 = "select FileName from LatLongDetails where FileName='" + sqlText(fileName) + "' and sourceAccount_id ='" + sqlText(act_id) + "'";
-                object exisData = (object)pbmSqliteHelper.scalarQuery(strsql1);
+                object exisData = pbmSqliteHelper.scalarQuery(strsql1);
 
                 if (exisData == null)
                 {
@@ -1808,7 +1807,7 @@ namespace Organizer
 
 
 
-                            double[] dd = GetLatLongFromImage(file);
+                            double[] latLong = GetLatLongFromImage(file);
                             Uri file_Path_uri = new Uri(file);
                             ExifMetaInfo mi = new ExifMetaInfo(file_Path_uri);
 
@@ -1817,29 +1816,29 @@ namespace Organizer
 
 
 
-                            if (dd != null)
+                            if (latLong != null)
                             {
                                 List<int> ids = new List<int>();
                                 List<int> idsTotal = new List<int>();
                                 List<double> listLat = new List<double>();
                                 List<double> listLon = new List<double>();
 
-                                string lat = dd[0].ToString(CultureInfo.InvariantCulture);
-                                string lon = dd[1].ToString(CultureInfo.InvariantCulture);
-                                DataTable tb_UrlFlickr = new DataTable();
+                                string lat = latLong[0].ToString(CultureInfo.InvariantCulture);
+                                string lon = latLong[1].ToString(CultureInfo.InvariantCulture);
+                                DataTable nearbyCities = new DataTable();
                                 object objCnt = null;
 
                                 DataTable dt_gps = new DataTable();
                                 string str_gps = "select City,Lat,Lon,total from addressDatabase where Lat is not null ORDER BY ABS(Lat - " + lat + ")";
-                                tb_UrlFlickr = pbmSqliteHelper.readerQuery(str_gps);
-                                for (int i = 0; i < tb_UrlFlickr.Rows.Count; i++)
+                                nearbyCities = pbmSqliteHelper.readerQuery(str_gps);
+                                for (int i = 0; i < nearbyCities.Rows.Count; i++)
                                 {
                                     try
                                     {
 
 
-                                        double tb_Lat = Convert.ToDouble(tb_UrlFlickr.Rows[i]["Lat"]);
-                                        double tb_Lon = Convert.ToDouble(tb_UrlFlickr.Rows[i]["Lon"]);
+                                        double tb_Lat = Convert.ToDouble(nearbyCities.Rows[i]["Lat"]);
+                                        double tb_Lon = Convert.ToDouble(nearbyCities.Rows[i]["Lon"]);
 
                                         listLat.Add(tb_Lat);
                                         listLon.Add(tb_Lon);
@@ -1849,16 +1848,16 @@ namespace Organizer
                                         var nearestCoordLat = listLat.Aggregate((x, y) => Math.Abs(x - num_Lat) < Math.Abs(y - num_Lat) ? x : y);
                                         var nearestCoordLon = listLon.Aggregate((x, y) => Math.Abs(x - num_Lon) < Math.Abs(y - num_Lon) ? x : y);
 
-                                        var seattle = new GeoCoordinate(num_Lat, num_Lon);
-                                        var tacoma = new GeoCoordinate(nearestCoordLat, nearestCoordLon);
+                                        var photoPosition = new GeoCoordinate(num_Lat, num_Lon);
+                                        var nearestPosition = new GeoCoordinate(nearestCoordLat, nearestCoordLon);
 
-                                        double meters1 = seattle.GetDistanceTo(tacoma);
+                                        double meters1 = photoPosition.GetDistanceTo(nearestPosition);
                                         double distanceInKm1 = meters1 / 1000;
                                         int distanceInKm2 = Convert.ToInt32(distanceInKm1);
 
                                         if (distanceInKm2 < 50)
                                         {
-                                            string str_gps1 = "select City,Country,Lat,Lon from addressDatabase where Lat is not null and Lat ='" + tb_UrlFlickr.Rows[i]["Lat"].ToString() + "' and Lon='" + tb_UrlFlickr.Rows[i]["Lon"].ToString() + "'";
+                                            string str_gps1 = "select City,Country,Lat,Lon from addressDatabase where Lat is not null and Lat ='" + nearbyCities.Rows[i]["Lat"].ToString() + "' and Lon='" + nearbyCities.Rows[i]["Lon"].ToString() + "'";
                                             dt_gps = pbmSqliteHelper.readerQuery(str_gps1);
                                             break;
 
@@ -1919,7 +1918,7 @@ namespace Organizer
         public void GetDistinctLattitudeAddressInsert()
         {
             string strsql1;
-            DataTable dtlatlonClub = new DataTable();
+            DataTable distinctLats = new DataTable();
             string city = "";
             string state = "";
             string country = "";
@@ -1928,15 +1927,15 @@ namespace Organizer
 
 
                 strsql1 = "SELECT distinct((Lat))  FROM LatLongDetails";
-                dtlatlonClub = pbmSqliteHelper.readerQuery(strsql1);
-                Debug.WriteLine("dtLat.Rows.Count :" + dtlatlonClub.Rows.Count);
+                distinctLats = pbmSqliteHelper.readerQuery(strsql1);
+                Debug.WriteLine("dtLat.Rows.Count :" + distinctLats.Rows.Count);
 
 
-                if (dtlatlonClub.Rows.Count > 0)
+                if (distinctLats.Rows.Count > 0)
                 {
 
 
-                    for (int i = 0; i < dtlatlonClub.Rows.Count; i++)
+                    for (int i = 0; i < distinctLats.Rows.Count; i++)
                     {
                         try
                         {
@@ -1947,20 +1946,20 @@ namespace Organizer
                             // Only the first longitude found for the latitude is sent. Rows that
                             // share a latitude but differ in longitude all receive that one
                             // address.
-                            string strsql1_1 = "select Lon from LatLongDetails where Lat ='" + sqlText(dtlatlonClub.Rows[i]["Lat"].ToString()) + "'";
-                            object data = (object)pbmSqliteHelper.scalarQuery(strsql1_1);
+                            string lonQuery = "select Lon from LatLongDetails where Lat ='" + sqlText(distinctLats.Rows[i]["Lat"].ToString()) + "'";
+                            object data = pbmSqliteHelper.scalarQuery(lonQuery);
 
-                            string res = getAddress(data.ToString(), dtlatlonClub.Rows[i]["Lat"].ToString());
+                            string res = getAddress(data.ToString(), distinctLats.Rows[i]["Lat"].ToString());
                             // getAddress returns "level2,level1,country". "Kent,England,United
                             // Kingdom" gives City "Kent", State "England" and Country "United
                             // Kingdom".
                             if (res.Split(',').Length > 2)
                             {
-                                city = res.Split(',')[0].ToString();
-                                state = res.Split(',')[1].ToString();
-                                country = res.Split(',')[2].ToString();
-                                string strsql1_2 = "update LatLongDetails set Address ='" + sqlText(res) + "', City='" + sqlText(city) + "', State='" + sqlText(state) + "', Country='" + sqlText(country) + "' where Lat= '" + sqlText(dtlatlonClub.Rows[i]["Lat"].ToString()) + "'";
-                                int data1 = pbmSqliteHelper.insertDeleteUpdateQuery(strsql1_2);
+                                city = res.Split(',')[0];
+                                state = res.Split(',')[1];
+                                country = res.Split(',')[2];
+                                string updateQuery = "update LatLongDetails set Address ='" + sqlText(res) + "', City='" + sqlText(city) + "', State='" + sqlText(state) + "', Country='" + sqlText(country) + "' where Lat= '" + sqlText(distinctLats.Rows[i]["Lat"].ToString()) + "'";
+                                int data1 = pbmSqliteHelper.insertDeleteUpdateQuery(updateQuery);
 
 
 
@@ -1968,19 +1967,19 @@ namespace Organizer
 
                             else if (res.Split(',').Length > 1)
                             {
-                                city = res.Split(',')[0].ToString();
-                                state = res.Split(',')[1].ToString();
-                                string strsql1_2 = "update LatLongDetails set Address ='" + sqlText(res) + "', City='" + sqlText(city) + "', State='" + sqlText(state) + "', Country='" + sqlText(country) + "' where Lat= '" + sqlText(dtlatlonClub.Rows[i]["Lat"].ToString()) + "'";
-                                int data1 = pbmSqliteHelper.insertDeleteUpdateQuery(strsql1_2);
+                                city = res.Split(',')[0];
+                                state = res.Split(',')[1];
+                                string updateQuery = "update LatLongDetails set Address ='" + sqlText(res) + "', City='" + sqlText(city) + "', State='" + sqlText(state) + "', Country='" + sqlText(country) + "' where Lat= '" + sqlText(distinctLats.Rows[i]["Lat"].ToString()) + "'";
+                                int data1 = pbmSqliteHelper.insertDeleteUpdateQuery(updateQuery);
 
                             }
                             else if (res.Split(',').Length == 1)
                             {
                                 // An empty result still splits into one element, so the rows get
                                 // an empty Address and City.
-                                city = res.Split(',')[0].ToString();
-                                string strsql1_2 = "update LatLongDetails set Address ='" + sqlText(res) + "', City='" + sqlText(city) + "', State='" + sqlText(state) + "', Country='" + sqlText(country) + "' where Lat= '" + sqlText(dtlatlonClub.Rows[i]["Lat"].ToString()) + "'";
-                                int data1 = pbmSqliteHelper.insertDeleteUpdateQuery(strsql1_2);
+                                city = res.Split(',')[0];
+                                string updateQuery = "update LatLongDetails set Address ='" + sqlText(res) + "', City='" + sqlText(city) + "', State='" + sqlText(state) + "', Country='" + sqlText(country) + "' where Lat= '" + sqlText(distinctLats.Rows[i]["Lat"].ToString()) + "'";
+                                int data1 = pbmSqliteHelper.insertDeleteUpdateQuery(updateQuery);
 
                             }
 
@@ -2166,9 +2165,9 @@ namespace Organizer
                 {
                     // With no EXIF date, the file's creation time is used. For a downloaded file,
                     // that is when it was saved on this computer.
-                    FileInfo fi4 = new FileInfo(fileName);
-                    DateTime fi4C = fi4.CreationTime;
-                    str = "INSERT INTO LatLongDetails (FileName, Lat,Lon,Img_Date,sourceFolderFullPath,sourceAccount_id) VALUES ('" + sqlText(fileName) + "','" + sqlText(lat) + "','" + sqlText(lon) + "','" + Convert.ToDateTime(fi4C).ToString("yyyy-MM-dd") + "','" + sqlText(sourceFolderFullPath) + "','" + sqlText(sourceAct_id) + "')";
+                    FileInfo fileInfo = new FileInfo(fileName);
+                    DateTime creationTime = fileInfo.CreationTime;
+                    str = "INSERT INTO LatLongDetails (FileName, Lat,Lon,Img_Date,sourceFolderFullPath,sourceAccount_id) VALUES ('" + sqlText(fileName) + "','" + sqlText(lat) + "','" + sqlText(lon) + "','" + creationTime.ToString("yyyy-MM-dd") + "','" + sqlText(sourceFolderFullPath) + "','" + sqlText(sourceAct_id) + "')";
                     int res = pbmSqliteHelper.insertDeleteUpdateQuery(str);
                 }
 
