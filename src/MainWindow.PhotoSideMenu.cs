@@ -301,7 +301,7 @@ namespace Organizer
         /// This method is for making the controls uniform in their height and width inside the grid inside the wrap panel
         /// </summary>
         /// <param name="control"></param>
-        public void _Custom(Control control)
+        public void ShowControl_customMenu(Control control)
         {
             try
             {
@@ -346,7 +346,7 @@ namespace Organizer
         /// <param name="index"></param>
         /// <param name="menuChoosen"></param>
         /// <param name="openOrClose"></param>
-        public void ShowControl_photoMenu_Test(int index, string menuChoosen, string openOrClose)
+        public void OpenOrClose_SideMenu(int index, string menuChoosen, string openOrClose)
         {
             try
             {        
@@ -374,7 +374,7 @@ namespace Organizer
         /// </summary>
         /// <param name="menuChoosen"></param>
         /// <param name="openOrClose"></param>
-        public void ShowControl_photoMenu_Test(string menuChoosen, string openOrClose)
+        public void OpenOrClose_SideMenu(string menuChoosen, string openOrClose)
         {
             try
             {
@@ -937,21 +937,20 @@ namespace Organizer
         {
             try
             {
-                StackPanel sp1 = new StackPanel();
-                sp1.Orientation = System.Windows.Controls.Orientation.Vertical;
+                StackPanel menuPanel = new StackPanel();
+                menuPanel.Orientation = System.Windows.Controls.Orientation.Vertical;
 
                 ///Loading the top menu control in the first stack panel
                 for (int i = 0; i < 1; i++)
                 {
                     try
                     {
-                        int intSelCase = i;
                         uc_TopMenuPhotosAndDedupe uc_Topmenu;
-                        switch (intSelCase)
+                        switch (i)
                         {
                             case 0:
                                 uc_Topmenu = new uc_TopMenuPhotosAndDedupe("DATE VIEW", "Duplicates", this);
-                                sp1.Children.Add(uc_Topmenu);
+                                menuPanel.Children.Add(uc_Topmenu);
                                 break;
                             default:
                                 break;
@@ -964,7 +963,7 @@ namespace Organizer
                     }
                 }
                 // The menu goes where the photos side menu goes, in its column.
-                scroll_PhotosControls.Content = sp1;
+                scroll_PhotosControls.Content = menuPanel;
                 grid_DashboardAndPhotos.Visibility = grid_PhotosItems.Visibility = Visibility.Visible;
             }
             catch (Exception)
@@ -1026,7 +1025,7 @@ namespace Organizer
                         {
                             // Entries are appended to list, which clrItems is expected to have
                             // emptied.
-                            list.Add(new PhotoViewModel(listToDisplay[p].ToString()));
+                            list.Add(new PhotoViewModel(listToDisplay[p]));
                         }
 
                         // This is ceiling division for the page count. For example, 25 photos at

@@ -180,7 +180,7 @@ namespace Organizer
         public void getAndShowCustomFolders(System.Collections.Specialized.StringCollection cityNames, DateTime startDate, DateTime endDate)
         {
             DataTable dt_cst = new DataTable();
-            System.Collections.Specialized.StringCollection strangecollecctionforCst = new System.Collections.Specialized.StringCollection();
+            System.Collections.Specialized.StringCollection customCityNames = new System.Collections.Specialized.StringCollection();
             try
             {
                 Dispatcher.Invoke(new Action(() =>
@@ -205,14 +205,14 @@ namespace Organizer
                                 {
                                     try
                                     {
-                                        string current = (dt_cst.Rows[i]["cityNames"].ToString().Split(',')[jj]).ToString();
+                                        string current = dt_cst.Rows[i]["cityNames"].ToString().Split(',')[jj];
 
-                                        strangecollecctionforCst.Add(current);
+                                        customCityNames.Add(current);
                                     }
-                                    catch (Exception Exex)
+                                    catch (Exception ex)
                                     {
                                         if (StatsConst.showExceptionMessage)
-                                            MessageBox.Show(Exex.ToString());
+                                            MessageBox.Show(ex.ToString());
                                     }
                                 }
                             }
@@ -274,9 +274,9 @@ namespace Organizer
                                     // Counts every file under Custom folders\<folder_viewName>,
                                     // including subfolders. A missing folder throws, and the empty
                                     // catch drops that tile without a message.
-                                    string[] folderCount = Directory.GetFiles(StatsConst.Organizer_MasterFolder + "Custom folders\\" + dt_cst.Rows[i]["folder_viewName"].ToString(), "*", SearchOption.AllDirectories);
+                                    string[] customFolderFiles = Directory.GetFiles(StatsConst.Organizer_MasterFolder + "Custom folders\\" + dt_cst.Rows[i]["folder_viewName"].ToString(), "*", SearchOption.AllDirectories);
                                     ucAllPhotosHome ucAllPhotosHomeOBJ;
-                                        ucAllPhotosHomeOBJ = new ucAllPhotosHome(dt_cst.Rows[i]["folder_viewName"].ToString(), this, "By Custom",folderCount.Length);
+                                        ucAllPhotosHomeOBJ = new ucAllPhotosHome(dt_cst.Rows[i]["folder_viewName"].ToString(), this, "By Custom",customFolderFiles.Length);
                                         ucAllPhotosHomeOBJ.Margin = new Thickness(3, 0, 0, 3);
 
                                         wrapPanel_ByCustom.Children.Add(ucAllPhotosHomeOBJ);
@@ -387,28 +387,28 @@ namespace Organizer
             try
             {
                 StatsConst.countUC_date = 0;
-                DataTable dt_day = new DataTable();
-                dt_day = getDistinct_Year();
-                for (int i = 0; i < dt_day.Rows.Count; i++)
+                DataTable dt_years = new DataTable();
+                dt_years = getDistinct_Year();
+                for (int i = 0; i < dt_years.Rows.Count; i++)
                 {
                     try
                     {
                         DataTable dt_month = new DataTable();
-                        dt_month = getMonthsByYear(Convert.ToInt32(dt_day.Rows[i]["year"]));
+                        dt_month = getMonthsByYear(Convert.ToInt32(dt_years.Rows[i]["year"]));
                         for (int j = 0; j < dt_month.Rows.Count; j++)
                         {
                             try
                             {
-                                string monthget = StatsConst.GetMonthName(Convert.ToInt32(dt_month.Rows[j]["month"]));
+                                string monthName = StatsConst.GetMonthName(Convert.ToInt32(dt_month.Rows[j]["month"]));
 
                                 // The printed name is month first, for example "March 2015". The
                                 // key passed below is year first, as in "2015 March".
-                                string getfolderName = monthget + " " + dt_day.Rows[i]["year"].ToString();
+                                string getfolderName = monthName + " " + dt_years.Rows[i]["year"].ToString();
                                 System.Console.WriteLine(getfolderName);
 
                                 // The last argument is the folder key in year-then-month order. It
                                 // must match how OrganizedFolders rows are read back elsewhere.
-                                keepOrganizedFoldersInDB(dt_day.Rows[i]["year"].ToString(), monthget, StatsConst.Organizer_UserEmail, (dt_day.Rows[i]["year"].ToString() + " " + monthget));
+                                keepOrganizedFoldersInDB(dt_years.Rows[i]["year"].ToString(), monthName, StatsConst.Organizer_UserEmail, (dt_years.Rows[i]["year"].ToString() + " " + monthName));
                             }
                             catch (Exception Ex)
                             {
@@ -608,58 +608,58 @@ namespace Organizer
         /// </summary>
         public int GetWithOutDateFiles()
         {
-            DataTable dt1 = new DataTable();
+            DataTable dt = new DataTable();
             try
             {
 
                 // Doubling single quotes keeps the e-mail a single SQL string literal, as in
                 // O'Neil becoming 'O''Neil'.
-                string selQuery1 = "select FileName from LatLongDetails where Img_Date='' and appUserEmail='" + StatsConst.Organizer_UserEmail.Replace("'", "''") + "'";
-                dt1 = pbmSqliteHelper.readerQuery(selQuery1);
+                string selQuery = "select FileName from LatLongDetails where Img_Date='' and appUserEmail='" + StatsConst.Organizer_UserEmail.Replace("'", "''") + "'";
+                dt = pbmSqliteHelper.readerQuery(selQuery);
 
-                return dt1.Rows.Count;
+                return dt.Rows.Count;
             }
             catch (Exception Ex)
             {
                 if (StatsConst.showExceptionMessage)
                     MessageBox.Show(Ex.ToString());
 
-                return dt1.Rows.Count;
+                return dt.Rows.Count;
             }
         }
         public int GetCityNullFiles()
         {
-            DataTable dt1 = new DataTable();
+            DataTable dt = new DataTable();
             try
             {
 
                 // Lat must be non-null but City empty. These are photos located by coordinates
                 // whose city was not filled in, and they feed the "unresolved" tile.
-                string selQuery1 = "Select FileName from LatLongDetails where Lat is not null and City='' and appUserEmail='" + StatsConst.Organizer_UserEmail.Replace("'", "''") + "'";
-                dt1 = pbmSqliteHelper.readerQuery(selQuery1);
+                string selQuery = "Select FileName from LatLongDetails where Lat is not null and City='' and appUserEmail='" + StatsConst.Organizer_UserEmail.Replace("'", "''") + "'";
+                dt = pbmSqliteHelper.readerQuery(selQuery);
 
-                return dt1.Rows.Count;
+                return dt.Rows.Count;
             }
             catch (Exception Ex)
             {
-                return dt1.Rows.Count;
+                return dt.Rows.Count;
             }
         }
         public int GetFilesLatLonNull()
         {
-            DataTable dt1 = new DataTable();
+            DataTable dt = new DataTable();
             try
             {
                 // An empty-string Lat marks photos read without GPS data, which feed the "noexif"
                 // tile. A NULL Lat is not matched by this test.
-                string selQuery1 = "Select FileName from LatLongDetails where Lat='' and appUserEmail='" + StatsConst.Organizer_UserEmail.Replace("'", "''") + "'";
-                dt1 = pbmSqliteHelper.readerQuery(selQuery1);
+                string selQuery = "Select FileName from LatLongDetails where Lat='' and appUserEmail='" + StatsConst.Organizer_UserEmail.Replace("'", "''") + "'";
+                dt = pbmSqliteHelper.readerQuery(selQuery);
 
-                return dt1.Rows.Count;
+                return dt.Rows.Count;
             }
             catch (Exception Ex)
             {
-                return dt1.Rows.Count;
+                return dt.Rows.Count;
             }
         }
         public DataTable getDistinct_City()
@@ -734,15 +734,15 @@ namespace Organizer
                 System.Windows.Forms.FolderBrowserDialog fbdialog = new System.Windows.Forms.FolderBrowserDialog();
                 if (fbdialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    StatsConst.Directory_ForMovingFiles = fbdialog.SelectedPath.ToString();
+                    StatsConst.Directory_ForMovingFiles = fbdialog.SelectedPath;
 
                     DirectoryInfo d = new DirectoryInfo(StatsConst.Directory_ForMovingFiles);
 
-                    CreateFileWatcher(fbdialog.SelectedPath.ToString());
+                    CreateFileWatcher(fbdialog.SelectedPath);
 
                     // A false return means the folder could not be stored or was already added. It
                     // then returns before any paging state is reset.
-                    if (StatsConst.addFolderAccountDetailsIntoDB("folder", d.Name.ToString(), StatsConst.Directory_ForMovingFiles, "", "", "", "", ""))
+                    if (StatsConst.addFolderAccountDetailsIntoDB("folder", d.Name, StatsConst.Directory_ForMovingFiles, "", "", "", "", ""))
                     {
 
                     }

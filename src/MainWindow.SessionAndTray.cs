@@ -214,7 +214,7 @@ namespace Organizer
             }
         }
 
-        public void ViewWorkingMainGrid(string userName)
+        public void ViewWorkingMainGrid(string email)
         {
             try
             {
@@ -233,8 +233,8 @@ namespace Organizer
                     grid_DashboardItems.Visibility = System.Windows.Visibility.Visible;
                     btn_StartOrganize.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(organizeButtonUri));
 
-                    lbl_UserName.Content = "Welcome, " + userName;
-                    StatsConst.Organizer_UserEmail = userName;
+                    lbl_UserName.Content = "Welcome, " + email;
+                    StatsConst.Organizer_UserEmail = email;
                     separator_Photos.Visibility = System.Windows.Visibility.Collapsed;
                     separator_Backup.Visibility = System.Windows.Visibility.Collapsed;
                 }));
@@ -422,16 +422,16 @@ namespace Organizer
             notify.Text = "Tru";
             notify.Visible = true;
             notify.MouseDoubleClick += new Forms.MouseEventHandler(Notify_MouseDoubleClick);
-            System.Drawing.Image logout = Properties.Resources.quite;
+            System.Drawing.Image quitIcon = Properties.Resources.quite;
             System.Drawing.Image open_tru = Properties.Resources.logo16x161;
             System.Drawing.Image check_update = Properties.Resources.updates;
             System.Drawing.Image about_us = Properties.Resources.backupinfo;
 
-            trayMenu1.Items.Add("Open Tru", open_tru).Click += new EventHandler(showMainWindow);
-            trayMenu1.Items.Add("Check Update", check_update).Click += new EventHandler(CheckUpdate);
-            trayMenu1.Items.Add("About Us", about_us).Click += new EventHandler(this.AboutUs);
-            trayMenu1.Items.Add("Quit", logout).Click += new EventHandler(shutDownApplication);
-            notify.ContextMenuStrip = trayMenu1;
+            trayMenu.Items.Add("Open Tru", open_tru).Click += new EventHandler(showMainWindow);
+            trayMenu.Items.Add("Check Update", check_update).Click += new EventHandler(CheckUpdate);
+            trayMenu.Items.Add("About Us", about_us).Click += new EventHandler(this.AboutUs);
+            trayMenu.Items.Add("Quit", quitIcon).Click += new EventHandler(shutDownApplication);
+            notify.ContextMenuStrip = trayMenu;
         }
         private void CheckUpdate(object sender, EventArgs e)
         {
@@ -453,8 +453,8 @@ namespace Organizer
             {
                 if (bgw_putIntoLogEntries.IsBusy != true) bgw_putIntoLogEntries.RunWorkerAsync(StatsConst.Organizer_UserEmail + " About us clicked " + DateTime.Now);
 
-                AboutUs obj = new AboutUs();
-                obj.ShowDialog();
+                AboutUs aboutWindow = new AboutUs();
+                aboutWindow.ShowDialog();
             }
             catch (Exception ex)
             {
@@ -698,8 +698,8 @@ namespace Organizer
         {
             try
             {
-                MessageBoxResult dictResult = System.Windows.MessageBox.Show("Quit Tru?", "Exit?", MessageBoxButton.YesNo, MessageBoxImage.Question);
-                if (dictResult == MessageBoxResult.Yes)
+                MessageBoxResult answer = System.Windows.MessageBox.Show("Quit Tru?", "Exit?", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                if (answer == MessageBoxResult.Yes)
                 {
                     if (bgw_logout.IsBusy != true) bgw_logout.RunWorkerAsync();
                     if (bgw_putIntoLogEntries.IsBusy != true) bgw_putIntoLogEntries.RunWorkerAsync(StatsConst.Organizer_UserEmail + " App quiting " + DateTime.Now);
@@ -818,7 +818,7 @@ namespace Organizer
         #region fileWatcherFunc
         public void CreateFileWatcher(string path)
         {
-            string[] arrAllFiles = System.IO.Directory.GetDirectories(path, "*", System.IO.SearchOption.AllDirectories); //for all dir path
+            string[] allDirectories = System.IO.Directory.GetDirectories(path, "*", System.IO.SearchOption.AllDirectories); //for all dir path
 
             System.IO.FileSystemWatcher watcher_main = new System.IO.FileSystemWatcher();
             watcher_main.Path = path;
@@ -827,12 +827,12 @@ namespace Organizer
             watcher_main.Created += new System.IO.FileSystemEventHandler(OnChanged);
             watcher_main.EnableRaisingEvents = true;
 
-            for (int i = 0; i < arrAllFiles.Length; i++)
+            for (int i = 0; i < allDirectories.Length; i++)
             {
                 try
                 {
                     System.IO.FileSystemWatcher watcher = new System.IO.FileSystemWatcher();
-                    watcher.Path = arrAllFiles[i].ToString();
+                    watcher.Path = allDirectories[i];
                     watcher.NotifyFilter = System.IO.NotifyFilters.FileName | System.IO.NotifyFilters.DirectoryName | System.IO.NotifyFilters.LastWrite | System.IO.NotifyFilters.LastAccess;
                     watcher.Created += new System.IO.FileSystemEventHandler(OnChanged);
                     watcher.EnableRaisingEvents = true;

@@ -24,7 +24,7 @@ namespace Organizer
         System.Timers.Timer checkOnlineAccountsPhotos = new System.Timers.Timer();
         System.Timers.Timer intervalTimer_upload = new System.Timers.Timer();
 
-        ContextMenuStrip trayMenu1 = new ContextMenuStrip();
+        ContextMenuStrip trayMenu = new ContextMenuStrip();
 
         Object thisLock = new Object();
 
@@ -193,10 +193,10 @@ namespace Organizer
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (btn_StartOrganize.Source.ToString() == "pack://application:,,,/Truorganizer;component/Images/organize-button.png")
+                    if (btn_StartOrganize.Source.ToString() == organizeButtonUri)
                     {
                         if (!bgw_putIntoLogEntries.IsBusy) { bgw_putIntoLogEntries.RunWorkerAsync(StatsConst.Organizer_UserEmail + " Auto organize timer entered " + DateTime.Now); }
-                        btn_StartOrganize.Source = new BitmapImage(new Uri("pack://application:,,,/Truorganizer;component/Images/pause-button.png"));
+                        btn_StartOrganize.Source = new BitmapImage(new Uri(pauseButtonUri));
                         startUploader();
                     }
                 }));
@@ -311,7 +311,7 @@ namespace Organizer
 
             try
             {
-                DataTable tb_existOrNot = new DataTable();
+                DataTable dtFoldersToUpload = new DataTable();
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
@@ -320,9 +320,9 @@ namespace Organizer
 
                 string sq_Retrieve = "select folderName,folderFullPath from foldersToUpload";
                 
-                tb_existOrNot = pbmSqliteHelper.readerQuery(sq_Retrieve);
+                dtFoldersToUpload = pbmSqliteHelper.readerQuery(sq_Retrieve);
 
-                if (tb_existOrNot.Rows.Count > 0)
+                if (dtFoldersToUpload.Rows.Count > 0)
                 {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
@@ -331,15 +331,15 @@ namespace Organizer
                     }));
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        for (int i = 0; i < tb_existOrNot.Rows.Count; i++)
+                        for (int i = 0; i < dtFoldersToUpload.Rows.Count; i++)
                         {
                             try
                             {
                                 StatsConst.stkpnl_UC_AddNEwFolder_ForUpload.Orientation = System.Windows.Controls.Orientation.Vertical;
 
                                 uc_FoldersToUpload addFolder = new uc_FoldersToUpload(this,
-                                    tb_existOrNot.Rows[i]["folderName"].ToString(),
-                                    tb_existOrNot.Rows[i]["folderFullPath"].ToString());
+                                    dtFoldersToUpload.Rows[i]["folderName"].ToString(),
+                                    dtFoldersToUpload.Rows[i]["folderFullPath"].ToString());
 
                                 addFolder.Margin = new Thickness(0, 0, 0, 5);
 
@@ -547,16 +547,16 @@ namespace Organizer
         {
             try
             {
-                DataTable tb_ = new DataTable();
+                DataTable dtUserInfo = new DataTable();
 
-                string sq_2 = "select loginEmail,password from userInfo";
-                tb_ = pbmSqliteHelper.readerQuery(sq_2);
+                string query = "select loginEmail,password from userInfo";
+                dtUserInfo = pbmSqliteHelper.readerQuery(query);
 
-                if (tb_.Rows.Count > 0)
+                if (dtUserInfo.Rows.Count > 0)
                 {
-                    string password = unprotectPassword(tb_.Rows[0]["password"].ToString());
+                    string password = unprotectPassword(dtUserInfo.Rows[0]["password"].ToString());
                     this.Dispatcher.Invoke(new Action(() =>{
-                        txb_loginEmail.Text = tb_.Rows[0]["loginEmail"].ToString();
+                        txb_loginEmail.Text = dtUserInfo.Rows[0]["loginEmail"].ToString();
                         txb_loginPwd.Password = password;
                         lbl_SigningIn.Visibility = Visibility.Visible;
                     }));
@@ -574,7 +574,7 @@ namespace Organizer
                         }));
                     }
 
-                    StatsConst.Organizer_UserEmail = tb_.Rows[0]["loginEmail"].ToString();
+                    StatsConst.Organizer_UserEmail = dtUserInfo.Rows[0]["loginEmail"].ToString();
 
                     #region Inserting default settings
 
@@ -596,16 +596,16 @@ namespace Organizer
                     #endregion
 
                     if (!bgw_putIntoLogEntries.IsBusy) { bgw_putIntoLogEntries.RunWorkerAsync(StatsConst.Organizer_UserEmail + " Starting App. " + DateTime.Now); }
-                    StatsConst.verifyUserAndFix(tb_.Rows[0]["loginEmail"].ToString(), "Truorganizer", "Windows", "Free", password);
+                    StatsConst.verifyUserAndFix(dtUserInfo.Rows[0]["loginEmail"].ToString(), "Truorganizer", "Windows", "Free", password);
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         StatsConst.userCurrentPlan = "free";
                         this.Title = "Tru";
                     }));
 
-                    string s = StatsConst.getUserPaidOrFree(StatsConst.Organizer_UserEmail);
+                    string plan = StatsConst.getUserPaidOrFree(StatsConst.Organizer_UserEmail);
 
-                    if (s.ToUpper() == "FREE")
+                    if (plan.ToUpper() == "FREE")
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
@@ -614,7 +614,7 @@ namespace Organizer
                             linkLbl_GoPremium.Visibility = Visibility.Visible;
                         }));
                     }
-                    else if (s.ToUpper() == "PAID")
+                    else if (plan.ToUpper() == "PAID")
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
@@ -626,7 +626,7 @@ namespace Organizer
 
                     #endregion
 
-                    ViewWorkingMainGrid(tb_.Rows[0]["loginEmail"].ToString());
+                    ViewWorkingMainGrid(dtUserInfo.Rows[0]["loginEmail"].ToString());
 
                     performQuotaFunc("upload");
                 }

@@ -94,7 +94,7 @@ namespace Organizer
                 // The refresh runs off the UI thread, as the loaders run it: these methods take a
                 // lock and then wait for the UI thread, which a worker holding that lock may be doing.
                 System.Threading.ThreadPool.QueueUserWorkItem(o => mainFrm.photosHome_getCustomFolders());
-                mainFrm.ShowControl_photoMenu_Test("By Custom", "open");
+                mainFrm.OpenOrClose_SideMenu("By Custom", "open");
                 this.Close();
             }
             catch (Exception ex)

@@ -608,7 +608,7 @@ namespace Organizer
                 // finds nothing.
                 if (selectedView.ToUpper() == "BY DATE")
                 {
-                    mainFrm.ShowControl_photoMenu_Test("By Date", "open");
+                    mainFrm.OpenOrClose_SideMenu("By Date", "open");
                     // The "Without Date" tile, in any case, lists rows whose Img_Date is an empty
                     // string.
                     if (given_month.ToUpper() == "WITHOUT DATE")
@@ -625,7 +625,7 @@ namespace Organizer
                 }
                 else if (selectedView.ToUpper() == "BY PLACE")
                 {
-                    mainFrm.ShowControl_photoMenu_Test("By Place", "open");
+                    mainFrm.OpenOrClose_SideMenu("By Place", "open");
                     // "UNRESOLVED" and "NOEXIF" are reserved city names that pick the two special
                     // lists instead of a city query.
                     if (given_city.ToUpper() == "UNRESOLVED")
@@ -643,7 +643,7 @@ namespace Organizer
                 }
                 else if (selectedView.ToUpper() == "BY CUSTOM")
                 {
-                    mainFrm.ShowControl_photoMenu_Test("By Custom", "open");
+                    mainFrm.OpenOrClose_SideMenu("By Custom", "open");
                     // Custom tiles list files found on disk under the folder, not database rows.
                     getPhotosOfCustomsSelectedFolders(given_customFolder);
                 }

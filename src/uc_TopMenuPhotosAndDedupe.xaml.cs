@@ -134,15 +134,15 @@ namespace Organizer
                     }
                     // The custom row passes 3, the date row 1 and the place row 2; the string
                     // tells the main window whether to open or close that grouping.
-                    mainFrm.ShowControl_photoMenu_Test(3, menuChoosen, openCloseValue);
+                    mainFrm.OpenOrClose_SideMenu(3, menuChoosen, openCloseValue);
                 }
                 else if ((MenuType.ToUpper() == "ALL PHOTOS") && menuChoosen.ToUpper() == "BY DATE")
                 {
-                    mainFrm.ShowControl_photoMenu_Test(1, menuChoosen, openCloseValue);
+                    mainFrm.OpenOrClose_SideMenu(1, menuChoosen, openCloseValue);
                 }
                 else if ((MenuType.ToUpper() == "ALL PHOTOS") && menuChoosen.ToUpper() == "BY PLACE")
                 { 
-                    mainFrm.ShowControl_photoMenu_Test(2, menuChoosen, openCloseValue);
+                    mainFrm.OpenOrClose_SideMenu(2, menuChoosen, openCloseValue);
                 }
                 else if (MenuType.ToUpper() == "DUPLICATES")
                 {
