@@ -1,14 +1,14 @@
 namespace Organizer
 {
-    /// <summary>A file waiting for the Flickr backup: file_name is the album (the folder it is in).</summary>
+    /// <summary>A file waiting for the Flickr backup, with its album (the folder it is in).</summary>
     public class filesToUpload
     {
-        public string file_name { get; set; }
+        public string album_name { get; set; }
         public string full_path { get; set; }
 
-        public filesToUpload(string file_name, string full_path)
+        public filesToUpload(string album_name, string full_path)
         {
-            this.file_name = file_name;
+            this.album_name = album_name;
             this.full_path = full_path;
         }
     }

@@ -262,8 +262,8 @@ namespace Organizer
             try
             {
                 // Lat='' matches only empty strings; rows where Lat is NULL are not counted.
-                string nullCityQuery = "Select FileName from LatLongDetails where Lat='' and Organized=1";
-                dt = pbmSqliteHelper.readerQuery(nullCityQuery);
+                string emptyLatQuery = "Select FileName from LatLongDetails where Lat='' and Organized=1";
+                dt = pbmSqliteHelper.readerQuery(emptyLatQuery);
                 return dt.Rows.Count;
             }
             catch (Exception ex)
@@ -572,8 +572,8 @@ namespace Organizer
             StatsConst.listOfPhotosRquired.Clear();
             try
             {
-                string nullCityQuery = "Select FileName from LatLongDetails where Lat='' and Organized=1";
-                dt = pbmSqliteHelper.readerQuery(nullCityQuery);
+                string emptyLatQuery = "Select FileName from LatLongDetails where Lat='' and Organized=1";
+                dt = pbmSqliteHelper.readerQuery(emptyLatQuery);
                 for (int j = 0; j < dt.Rows.Count; j++)
                 {
                     try

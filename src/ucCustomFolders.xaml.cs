@@ -35,9 +35,9 @@ namespace Organizer
             try
             {
                 StatsConst.gridOLD_uc_AddCustom.Background = new SolidColorBrush(Color.FromRgb(240, 240, 240));
-                Grid g_locc = sender as Grid;
-                StatsConst.gridOLD_uc_AddCustom = g_locc;
-                SolidColorBrush _br = g_locc.Background as SolidColorBrush;
+                Grid clickedGrid = sender as Grid;
+                StatsConst.gridOLD_uc_AddCustom = clickedGrid;
+                SolidColorBrush _br = clickedGrid.Background as SolidColorBrush;
                 LayOutRoot.Background = Brushes.LightGray;
 
                 DataTable dt = new DataTable();

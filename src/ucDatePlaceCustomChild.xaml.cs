@@ -182,7 +182,7 @@ namespace Organizer
                 dt = pbmSqliteHelper.readerQuery(str);
                 return dt.Rows.Count;
             }
-            catch (Exception k)
+            catch (Exception ex)
             {
                 // If the query throws, the table is still the empty one created above, so the
                 // count returned is 0.
@@ -202,7 +202,7 @@ namespace Organizer
                 dt = pbmSqliteHelper.readerQuery(str);
                 return dt.Rows.Count;
             }
-            catch (Exception k)
+            catch (Exception ex)
             {
                 return dt.Rows.Count;
             }
@@ -433,7 +433,7 @@ namespace Organizer
                     {
                         StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                     }
-                    catch (Exception k)
+                    catch (Exception ex)
                     {
                     }
                 }
@@ -449,7 +449,7 @@ namespace Organizer
                     mainFrm.displayPhotosBySelection(StatsConst.listOfPhotosRquired, i_Selection, i_FileCount);
                 }
             }
-            catch (Exception k)
+            catch (Exception ex)
             {
             }
         }
@@ -470,7 +470,7 @@ namespace Organizer
                     {
                         StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                     }
-                    catch (Exception k)
+                    catch (Exception ex)
                     {
                     }
                 }
@@ -483,7 +483,7 @@ namespace Organizer
 
                 }
             }
-            catch (Exception k)
+            catch (Exception ex)
             {
             }
         }
@@ -508,7 +508,7 @@ namespace Organizer
                     {
                         StatsConst.listOfPhotosRquired.Add(file);
                     }
-                    catch (Exception k)
+                    catch (Exception ex)
                     {
                     }
                 }
@@ -546,7 +546,7 @@ namespace Organizer
                     {
                         StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                     }
-                    catch (Exception k)
+                    catch (Exception ex)
                     {
                     }
                 }
@@ -652,13 +652,13 @@ namespace Organizer
 
                         int year = startDate.Year;
                         int month = startDate.Month;
-                        int date = startDate.Day;
+                        int day = startDate.Day;
 
                         DataTable dt = new DataTable();
 
                         // DateTime's default value, 0001-01-01, is read as "no date range given".
                         // Then only the city filter is applied.
-                        if (!(year == 1 && month == 1 && date == 1))
+                        if (!(year == 1 && month == 1 && day == 1))
                         {
                             str = str + "and Img_Date is not null and Img_Date between date('" + startDate.ToString("yyyy-MM-dd") + "') and date('" + endDate.ToString("yyyy-MM-dd") + "') order by Img_Date";
 
@@ -710,7 +710,7 @@ namespace Organizer
                             {
                                 StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                             }
-                            catch (Exception k)
+                            catch (Exception ex)
                             {
                             }
                         }
@@ -731,10 +731,10 @@ namespace Organizer
 
                         int year = startDate.Year;
                         int month = startDate.Month;
-                        int date = startDate.Day;
+                        int day = startDate.Day;
                         // As in the count method, a start date of 0001-01-01 means no date filter,
                         // so only the city clause is queried.
-                        if (!(year == 1 && month == 1 && date == 1))
+                        if (!(year == 1 && month == 1 && day == 1))
                         {
                             str = str + "and Img_Date is not null and Img_Date between date('" + startDate.ToString("yyyy-MM-dd") + "') and date('" + endDate.ToString("yyyy-MM-dd") + "') order by Img_Date";
                             dt = pbmSqliteHelper.readerQuery(str);
@@ -744,7 +744,7 @@ namespace Organizer
                                 {
                                     StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                                 }
-                                catch (Exception k)
+                                catch (Exception ex)
                                 {
                                 }
                             }
@@ -759,7 +759,7 @@ namespace Organizer
                                 {
                                     StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                                 }
-                                catch (Exception k)
+                                catch (Exception ex)
                                 {
                                 }
                             }
@@ -806,7 +806,7 @@ namespace Organizer
                     {
                         StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                     }
-                    catch (Exception k)
+                    catch (Exception ex)
                     {
                     }
                 }
@@ -844,7 +844,7 @@ namespace Organizer
                     {
                         StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                     }
-                    catch (Exception k)
+                    catch (Exception ex)
                     {
                     }
                 }
@@ -878,7 +878,7 @@ namespace Organizer
                     {
                         StatsConst.listOfPhotosRquired.Add(dt.Rows[i]["FileName"].ToString());
                     }
-                    catch (Exception k)
+                    catch (Exception ex)
                     {
                     }
                 }

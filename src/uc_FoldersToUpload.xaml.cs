@@ -297,8 +297,7 @@ namespace Organizer
 					if (e.Argument != null)
 					{
 						string argument = e.Argument.ToString();
-						string temp = argument;
-						filesCount = Convert.ToInt32(temp);
+						filesCount = Convert.ToInt32(argument);
 					}
 
 					try
@@ -336,14 +335,14 @@ namespace Organizer
 					{
 						string xmlResult = "";
 						filesToUpload fTemp = getFileToUpload();
-						// file_name holds the folder taken from Parent, so this tests whether the
+						// album_name holds the folder taken from Parent, so this tests whether the
 						// album exists. The last argument to uploadFLICKRPhoto is false when it
 						// exists and true when it does not.
-						if (StatsConst.dictAlbum_Flickr.ContainsKey(fTemp.file_name))
+						if (StatsConst.dictAlbum_Flickr.ContainsKey(fTemp.album_name))
 						{
 							if (!checkPhotoUploadedBefore(fTemp.full_path, StatsConst.Flickr_User_ID_upload))
 							{
-								xmlResult = flickrUploaderHelper.uploadFLICKRPhoto(fTemp.file_name, fTemp.full_path, false);
+								xmlResult = flickrUploaderHelper.uploadFLICKRPhoto(fTemp.album_name, fTemp.full_path, false);
 								// An empty result means the upload failed; the count is only
 								// refreshed after a non-empty one.
 								if (xmlResult != "")
@@ -360,7 +359,7 @@ namespace Organizer
 						{
 							if (!checkPhotoUploadedBefore(fTemp.full_path, StatsConst.Flickr_User_ID_upload))
 							{
-								xmlResult = flickrUploaderHelper.uploadFLICKRPhoto(fTemp.file_name, fTemp.full_path, true);
+								xmlResult = flickrUploaderHelper.uploadFLICKRPhoto(fTemp.album_name, fTemp.full_path, true);
 								if (xmlResult != "")
 								{
 									this.Dispatcher.Invoke((Action)(() =>
@@ -421,24 +420,24 @@ namespace Organizer
 				try
 				{
 					OAuthBase Base = new OAuthBase();
-					string nonce;
+					string normalizedRequestParameters;
 					string normalizedUrl;
 					Uri uri = new Uri(StatsConst.SmugmugApiUrl + "services/api/json/1.3.0/?method=smugmug.albums.get");
 					string timeStamp = Base.GenerateTimeStamp();
-					string nonce_t = Base.GenerateNonce();
+					string nonce = Base.GenerateNonce();
 					Base.includeVersion = true;
 					string sig = Base.GenerateSignature(
 						uri,
 						StatsConst.Smugmug_CONSUMER_KEY, StatsConst.Smugmug_CONSUMER_SECRET,
 						StatsConst.RespToken_Smg_upload, StatsConst.RespSecret_Smg_upload,
-						"GET", timeStamp, nonce_t,
+						"GET", timeStamp, nonce,
 						OAuthBase.SignatureTypes.HMACSHA1,
-						out normalizedUrl, out nonce
+						out normalizedUrl, out normalizedRequestParameters
 						);
 
-					// The out parameter nonce holds the normalized query parameters, so this line
-					// joins them into the final signed URL with the encoded signature appended.
-					string fullUrl = normalizedUrl + "?" + nonce + "&oauth_signature=" + Base.UrlEncode(sig);
+					// This line joins the normalized URL and query parameters into the final
+					// signed URL with the encoded signature appended.
+					string fullUrl = normalizedUrl + "?" + normalizedRequestParameters + "&oauth_signature=" + Base.UrlEncode(sig);
 					Uri smg_uri = new Uri(fullUrl);
 					HttpWebRequest smg_Webrequest = (HttpWebRequest)HttpWebRequest.Create(smg_uri);
 					HttpWebResponse smg_WebResponse = (HttpWebResponse)smg_Webrequest.GetResponse();
@@ -491,8 +490,7 @@ namespace Organizer
 					if (e.Argument != null)
 					{
 						string argument = e.Argument.ToString();
-						string temp = argument;
-						filesCount = Convert.ToInt32(temp);
+						filesCount = Convert.ToInt32(argument);
 					}
 
 					try
@@ -670,23 +668,23 @@ namespace Organizer
 					// becomes "Tom%27s%20trip".
 					albumName = UpperCaseUrlEncode(System.Web.HttpUtility.UrlEncode(albumName).Replace("+", "%20"));
 					albumName = albumName.Replace("'", "%27");
-					string nonce;
+					string normalizedRequestParameters;
 					string normalizedUrl;
 					// The new album is private and protected and is left out of search.
 					Uri uri = new Uri(StatsConst.SmugmugApiUrl + "services/api/rest/1.3.0/?method=smugmug.albums.create&Public=False&Protected=True&Searchable=False&Title=" + albumName);
 					string timeStamp = Base.GenerateTimeStamp();
-					string nonce_t = Base.GenerateNonce();
+					string nonce = Base.GenerateNonce();
 					Base.includeVersion = true;
 					string sig = Base.GenerateSignature(
 						uri,
 						StatsConst.Smugmug_CONSUMER_KEY, StatsConst.Smugmug_CONSUMER_SECRET,
 						StatsConst.RespToken_Smg_upload, StatsConst.RespSecret_Smg_upload,
-						"GET", timeStamp, nonce_t,
+						"GET", timeStamp, nonce,
 						OAuthBase.SignatureTypes.HMACSHA1,
-						out normalizedUrl, out nonce
+						out normalizedUrl, out normalizedRequestParameters
 						);
 
-					string fullUrl = normalizedUrl + "?" + nonce + "&oauth_signature=" + Base.UrlEncode(sig);
+					string fullUrl = normalizedUrl + "?" + normalizedRequestParameters + "&oauth_signature=" + Base.UrlEncode(sig);
 					Uri smg_uri = new Uri(fullUrl);
 					HttpWebRequest smg_Webrequest = (HttpWebRequest)HttpWebRequest.Create(smg_uri);
 					HttpWebResponse smg_WebResponse = (HttpWebResponse)smg_Webrequest.GetResponse();

@@ -903,8 +903,9 @@ namespace Organizer
             catch (Exception ex) { if (StatsConst.showExceptionMessage == true) MessageBox.Show(ex.ToString()); }
         }
         /// <summary>
-        /// Records one downloaded file. Returns 1 when the file is recorded or was recorded before, and 0 when an
-        /// exception is caught, in which case callers leave the organized flag at 0.
+        /// Records one downloaded file. Returns 1 when the file is recorded or was recorded
+        /// before, and 0 when an exception is caught, in which case callers leave the organized
+        /// flag at 0.
         /// </summary>
         public int GetLatLongDateTimeAndInsertFileIntoDb(string filePath, string addedFolderPath, string sourceAct_id)
         {
