@@ -49,11 +49,11 @@ namespace Organizer
                 var hwr = (HttpWebRequest)WebRequest.Create(uri1);
                 var hwresp = (HttpWebResponse)hwr.GetResponse();
 
-                var str = new StreamReader(hwresp.GetResponseStream());
+                var reader = new StreamReader(hwresp.GetResponseStream());
 
-                string contents = str.ReadToEnd();
+                string contents = reader.ReadToEnd();
                 Console.WriteLine(contents);
-                str.Close();
+                reader.Close();
                 // The reply counts as valid unless the text "fail" appears anywhere in it, such as
                 // a "stat":"fail" reply.
                 if (contents.Contains("fail") == false)

@@ -85,8 +85,8 @@ namespace Organizer
         {
             try
             {
-                List<string> ListQueryStrings = StatsConst.listOfPhotosRquired;
-                ListQueryStrings.Clear();
+                List<string> photoFiles = StatsConst.listOfPhotosRquired;
+                photoFiles.Clear();
                 DataTable dtReader = new DataTable();                
                 // Dates are formatted yyyy-MM-dd so that date() can parse them and the text
                 // comparison with Img_Date keeps calendar order.
@@ -100,7 +100,7 @@ namespace Organizer
                         {
                             // A row that fails to read is skipped and does not stop the rest of
                             // the list.
-                            ListQueryStrings.Add(dtReader.Rows[i]["FileName"].ToString());
+                            photoFiles.Add(dtReader.Rows[i]["FileName"].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -108,7 +108,7 @@ namespace Organizer
                         }
 
                     } 
-                    mainFrm.displayPhotosBySelection(ListQueryStrings, givenFolderName, ListQueryStrings.Count);
+                    mainFrm.displayPhotosBySelection(photoFiles, givenFolderName, photoFiles.Count);
                 }
             }
             catch (Exception ex)
@@ -126,8 +126,8 @@ namespace Organizer
         {
             try
             {
-                List<string> ListQueryStrings = StatsConst.listOfPhotosRquired;
-                ListQueryStrings.Clear();
+                List<string> photoFiles = StatsConst.listOfPhotosRquired;
+                photoFiles.Clear();
                 DataTable dtReader = new DataTable();               
                 int year = startDate.Year; int m = startDate.Month; int d = startDate.Day;
                 string strQ = "Select FileName from LatLongDetails where (City='";
@@ -168,7 +168,7 @@ namespace Organizer
                     {
                         try
                         {
-                            ListQueryStrings.Add(dtReader.Rows[i]["FileName"].ToString());
+                            photoFiles.Add(dtReader.Rows[i]["FileName"].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -184,7 +184,7 @@ namespace Organizer
                     {
                         try
                         {
-                            ListQueryStrings.Add(dtReader.Rows[i]["FileName"].ToString());
+                            photoFiles.Add(dtReader.Rows[i]["FileName"].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -193,8 +193,8 @@ namespace Organizer
 
                     }
             }
-                if (ListQueryStrings.Count > 0)
-                    mainFrm.displayPhotosBySelection(ListQueryStrings, givenFolderName, ListQueryStrings.Count);
+                if (photoFiles.Count > 0)
+                    mainFrm.displayPhotosBySelection(photoFiles, givenFolderName, photoFiles.Count);
              }
             catch (Exception ex)
             {

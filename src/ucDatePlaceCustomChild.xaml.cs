@@ -574,8 +574,7 @@ namespace Organizer
                     // highlighted tile. StatsConst.wrap_loc must already hold a panel; if it does
                     // not, the exception is caught below and no photos are loaded for this click.
                     StatsConst.wrap_loc.Background = new SolidColorBrush(Color.FromArgb(255, 233, 233, 233)); //233
-                    WrapPanel wrap_loc = sender as WrapPanel;
-                    StatsConst.wrap_loc = wrap_loc;
+                    StatsConst.wrap_loc = sender as WrapPanel;
                     panel_monthYear.Background = new SolidColorBrush(Color.FromArgb(255, 228, 228, 228));//228
                 }));
 

@@ -380,14 +380,14 @@ namespace Organizer
                         // Pages hold 500 items, and videos count toward page size even though they
                         // are skipped. 480 photos plus 30 videos give ceil(510 / 500) = 2 pages,
                         // requested as pages 1 and 2.
-                        int mult_data_getPhotos = Convert.ToInt32(Math.Ceiling(((double)album.NumberOfVideos + (double)album.NumberOfPhotos) / 500));
+                        int pageCount = Convert.ToInt32(Math.Ceiling(((double)album.NumberOfVideos + (double)album.NumberOfPhotos) / 500));
 
-                        for (var iv = 1; iv <= mult_data_getPhotos; iv++)
+                        for (var page = 1; page <= pageCount; page++)
                         {
-                            var series = FlickrParam_Loc.PhotosetsGetPhotos(album.PhotosetId, iv, 500);
+                            var photos = FlickrParam_Loc.PhotosetsGetPhotos(album.PhotosetId, page, 500);
 
 
-                            foreach (var photo in series)
+                            foreach (var photo in photos)
                             {
                                 string photo_url = "";
                                 string photo_date = "";
@@ -1086,9 +1086,9 @@ namespace Organizer
                         {
                             string CurrentURLDownload = urlToDownload.Dequeue(); //get the first url to download
                             Uri myUri = new Uri(CurrentURLDownload);
-                            string sd = CurrentURLDownload.Substring(CurrentURLDownload.LastIndexOf("/") + 1, ((CurrentURLDownload.Length - CurrentURLDownload.LastIndexOf("/")) - 1));
+                            string fileName = CurrentURLDownload.Substring(CurrentURLDownload.LastIndexOf("/") + 1, ((CurrentURLDownload.Length - CurrentURLDownload.LastIndexOf("/")) - 1));
 
-                            webClient.DownloadFile(myUri, "D:\\TestDown\\" + sd);
+                            webClient.DownloadFile(myUri, "D:\\TestDown\\" + fileName);
                         }
                     }
 
@@ -1657,11 +1657,11 @@ namespace Organizer
                 var hwr = (HttpWebRequest)WebRequest.Create(uri1);
                 var hwresp = (HttpWebResponse)hwr.GetResponse();
 
-                var str = new StreamReader(hwresp.GetResponseStream());
+                var reader = new StreamReader(hwresp.GetResponseStream());
 
-                string contents = str.ReadToEnd();
+                string contents = reader.ReadToEnd();
                 Console.WriteLine(contents);
-                str.Close();
+                reader.Close();
 
 
                 JObject dataObj = JObject.Parse(contents);
@@ -1744,8 +1744,7 @@ namespace Organizer
         {
             try
             {
-                string account_id_selected = account_id;
-                String strSQL_del = "Delete from LatLongDetails where sourceAccount_id ='" + sqlText(account_id_selected) + "'";
+                String strSQL_del = "Delete from LatLongDetails where sourceAccount_id ='" + sqlText(account_id) + "'";
                 object data_det = pbmSqliteHelper.scalarQuery(strSQL_del);
             }
 
@@ -1882,8 +1881,8 @@ namespace Organizer
                                 // The recorded folder path is the base folder plus the bare file
                                 // name. A file in a subfolder is recorded as if it sat directly
                                 // under the base folder.
-                                string fileTobeDownloaded = System.IO.Path.Combine(baseFolderPath, fileName);
-                                insertLatLongDateIntoDB(file, lat, lon, dateTime_str, fileTobeDownloaded, sourceAct_id);
+                                string recordedPath = System.IO.Path.Combine(baseFolderPath, fileName);
+                                insertLatLongDateIntoDB(file, lat, lon, dateTime_str, recordedPath, sourceAct_id);
                             }
                             else
                             {
@@ -1895,8 +1894,8 @@ namespace Organizer
                                 }));
                                 string fileName = System.IO.Path.GetFileName(file);
 
-                                string fileTobeDownloaded = System.IO.Path.Combine(baseFolderPath, fileName);
-                                insertLatLongDateIntoDB(file, "", "", dateTime_str, fileTobeDownloaded, sourceAct_id);
+                                string recordedPath = System.IO.Path.Combine(baseFolderPath, fileName);
+                                insertLatLongDateIntoDB(file, "", "", dateTime_str, recordedPath, sourceAct_id);
                             }
                         }
                     }

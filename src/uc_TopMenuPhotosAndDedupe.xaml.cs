@@ -166,8 +166,8 @@ namespace Organizer
                 // Cleared before the dialog opens and set only after ShowDialog returns, so the
                 // flag is true just for the bubbled click that follows.
                 StatsConst.ImageAddCustomClicked = false;
-                custom a = new custom(menuChoosen, MenuType, mainFrm);
-                a.ShowDialog();
+                custom customWindow = new custom(menuChoosen, MenuType, mainFrm);
+                customWindow.ShowDialog();
                 StatsConst.ImageAddCustomClicked = true;
             }
             catch (Exception err)
