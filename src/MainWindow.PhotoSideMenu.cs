@@ -81,10 +81,10 @@ namespace Organizer
             try
             {                
                 /// get years and months from db(OrganizedFolders table) - null years and null months together
-                photosHome_getYearsAndMonths_1();
+                photosHome_getYearsAndMonths();
 
                 /// get city without null (i.e city is not null) from db(OrganizedFolders table)
-                photosHome_getCity_1();
+                photosHome_getCityFolders();
 
                 /// This is some housekeeping
                 this.Dispatcher.Invoke((Action)(() =>
@@ -106,10 +106,10 @@ namespace Organizer
                 InsertCity();
 
                 /// get and show all the labels among distinct years in SideMenu
-                OpenDateView_SideMenu_1();
+                OpenDateView_SideMenuFromFolders();
 
                 /// get and show all the labels among distinct cities in SideMenu
-                OpenPlaceView_SideMenu_1();
+                OpenPlaceView_SideMenuFromFolders();
 
                 /// get and show all the labels of custom folders in SideMenu
                 OpenCustom_SideMenu();
@@ -415,7 +415,7 @@ namespace Organizer
         /// <summary>
         /// This will show the year/month values which have been collected from db - null year/month are not showing and they are shown under Place - with no exif as well 
         /// </summary>
-        public void OpenDateView_SideMenu_1()
+        public void OpenDateView_SideMenuFromFolders()
         {
             try
             {
@@ -439,7 +439,7 @@ namespace Organizer
 
                 DataTable tb_DisYear = new DataTable();
                 // Only rows that have a year are listed here. Rows with a null year are listed
-                // under place by OpenPlaceView_SideMenu_1.
+                // under place by OpenPlaceView_SideMenuFromFolders.
                 string query_distinctYear = "select folderName,year,month from OrganizedFolders where year is not null";
                 tb_DisYear = pbmSqliteHelper.readerQuery(query_distinctYear);
 
@@ -484,7 +484,7 @@ namespace Organizer
         /// <summary>
         /// This will show the distinct cities from db in Side menu
         /// </summary>
-        public void OpenPlaceView_SideMenu_1()
+        public void OpenPlaceView_SideMenuFromFolders()
         {
             try
             {
@@ -598,13 +598,13 @@ namespace Organizer
                                 {
                                     // The month number is converted to a name before the child is
                                     // built, so the child receives the name rather than the number
-                                    // used by OpenDateView_SideMenu_1.
-                                    string getMonthName = StatsConst.GetMonthName(Convert.ToInt32(tb_DisMonth.Rows[j]["month"]));
-                                    string monthYear = getMonthName + " " + tb_DisYear.Rows[i]["year"].ToString();
+                                    // used by OpenDateView_SideMenuFromFolders.
+                                    string monthName = StatsConst.GetMonthName(Convert.ToInt32(tb_DisMonth.Rows[j]["month"]));
+                                    string monthYear = monthName + " " + tb_DisYear.Rows[i]["year"].ToString();
                                     Console.WriteLine(monthYear);
                                     this.Dispatcher.Invoke((Action)(() =>
                                     {
-                                        ucDatePlaceCustomChild uc_Year = new ucDatePlaceCustomChild(getMonthName, tb_DisYear.Rows[i]["year"].ToString(), this, "By Date");
+                                        ucDatePlaceCustomChild uc_Year = new ucDatePlaceCustomChild(monthName, tb_DisYear.Rows[i]["year"].ToString(), this, "By Date");
                                         StatsConst.dynamicWrapPanel_dateView.Children.Add(uc_Year);
                                     }));
                                 }

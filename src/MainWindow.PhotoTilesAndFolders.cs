@@ -315,7 +315,7 @@ namespace Organizer
         /// Builds one By Date tile per OrganizedFolders row that has a year. The query runs on the
         /// calling thread, and only the panel changes go through the dispatcher.
         /// </summary>
-        public void photosHome_getYearsAndMonths_1()
+        public void photosHome_getYearsAndMonths()
         {
             try
             {
@@ -437,7 +437,7 @@ namespace Organizer
         /// Builds By Place tiles from OrganizedFolders rows without a year, which are the place
         /// folders. It also resets the custom tile counter.
         /// </summary>
-        public void photosHome_getCity_1()
+        public void photosHome_getCityFolders()
         {
             try
             {
@@ -448,7 +448,7 @@ namespace Organizer
                     DataTable dt = new DataTable();
 
                     // Rows with a null year are places, and rows with a year are the date folders
-                    // read in photosHome_getYearsAndMonths_1.
+                    // read in photosHome_getYearsAndMonths.
                     string selQuery = "select folderName from OrganizedFolders where year is null";
                     dt = pbmSqliteHelper.readerQuery(selQuery);
 

@@ -1000,8 +1000,8 @@ namespace Organizer
                         // The main window's totals, year/month and city lists are
                         // refreshed after each photo is recorded.
                         mainFrm.getAndShowTotalCount();
-                        mainFrm.photosHome_getYearsAndMonths_1();
-                        mainFrm.photosHome_getCity_1();
+                        mainFrm.photosHome_getYearsAndMonths();
+                        mainFrm.photosHome_getCityFolders();
                         return 1;
                     }
                     else
@@ -1014,8 +1014,8 @@ namespace Organizer
                         insertLatLongDateIntoDB(filePath, "", "", dateTime_str, filePath, sourceAct_id);
 
                         mainFrm.getAndShowTotalCount();
-                        mainFrm.photosHome_getYearsAndMonths_1();
-                        mainFrm.photosHome_getCity_1();
+                        mainFrm.photosHome_getYearsAndMonths();
+                        mainFrm.photosHome_getCityFolders();
                         return 1;
                     }
                 }
@@ -1038,8 +1038,8 @@ namespace Organizer
             try
             {
                 mainFrm.getAndShowTotalCount();
-                mainFrm.photosHome_getYearsAndMonths_1();
-                mainFrm.photosHome_getCity_1();
+                mainFrm.photosHome_getYearsAndMonths();
+                mainFrm.photosHome_getCityFolders();
                 mainFrm.photosHome_getCustomFolders();
             }
 
@@ -1727,8 +1727,8 @@ namespace Organizer
 
                 mainFrm.GetAddedFoldersAndAccounts("");
                 mainFrm.getAndShowTotalCount();
-                mainFrm.photosHome_getYearsAndMonths_1();
-                mainFrm.photosHome_getCity_1();
+                mainFrm.photosHome_getYearsAndMonths();
+                mainFrm.photosHome_getCityFolders();
                 mainFrm.photosHome_getCustomFolders();
             }
 
