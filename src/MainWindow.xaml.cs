@@ -603,9 +603,9 @@ namespace Organizer
                         this.Title = "Tru";
                     }));
 
-                    string plan = StatsConst.getUserPaidOrFree(StatsConst.Organizer_UserEmail);
+                    string s = StatsConst.getUserPaidOrFree(StatsConst.Organizer_UserEmail);
 
-                    if (plan.ToUpper() == "FREE")
+                    if (s.ToUpper() == "FREE")
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
@@ -614,7 +614,7 @@ namespace Organizer
                             linkLbl_GoPremium.Visibility = Visibility.Visible;
                         }));
                     }
-                    else if (plan.ToUpper() == "PAID")
+                    else if (s.ToUpper() == "PAID")
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
